@@ -4,12 +4,12 @@
  * helpers. The text effects share one pattern: force a mesh update, add a small sine and cosine
  * offset to each visible glyph's four vertices, then push only the vertex data back. The targeting
  * patch uses InCone, WeakPoint and Finger to find Newt inside the aim cone and choose what the
- * target and reticle sit on, caching that choice per body.
+ * target and reticle sit on, caching that choice per body. StompLightning puts the game's lightning
+ * strike at Newt's feet when his purify stomp lands.
  */
 using System.Collections;
 using System.Collections.Generic;
 using BepInEx;
-using BepInEx.Bootstrap;
 using HarmonyLib;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -17,7 +17,6 @@ using R2API;
 using R2API.Networking;
 using System;
 using RoR2;
-using RoR2.Navigation;
 using RoR2.UI;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -117,6 +116,33 @@ namespace NewtsBargain {
                 }
             } catch {
             }
+        }
+    }
+
+    // Strikes lightning once at Newt's feet when his stomp lands, then removes itself.
+    public class StompLightning : MonoBehaviour {
+        internal Animator anim;
+        static GameObject strike;
+        float age;
+
+        void Update() {
+            age += Time.deltaTime;
+            int layer = anim ? anim.GetLayerIndex("Body") : -1;
+            if (layer < 0 || age > 3f) {
+                Destroy(this);
+                return;
+            }
+            AnimatorStateInfo state = anim.GetCurrentAnimatorStateInfo(layer);
+            if (!state.IsName("Stomp") || state.normalizedTime < 0.45f) {
+                return;
+            }
+            if (!strike) {
+                strike = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Lightning/LightningStrikeImpact.prefab").WaitForCompletion();
+            }
+            if (strike) {
+                EffectManager.SpawnEffect(strike, new EffectData { origin = transform.position }, false);
+            }
+            Destroy(this);
         }
     }
 

@@ -2,7 +2,8 @@
  * Keeps LunarPortalOnUse out of normal drops and stops the shopkeeper from dying. After a lunar
  * chest rolls outside the bazaar, the chest may swap in that equipment. The drop lists are
  * stripped after BuildDropTable and before each RegenerateAll. The health component's Suicide,
- * TrueKill and Die are skipped for him.
+ * TrueKill and Die are skipped for him. KickPatch remarks on Newt's kick and notes that he kicked
+ * this stage.
  */
 using System;
 using System.Collections.Generic;
@@ -101,4 +102,25 @@ internal static class NewtSuicidePatch
     /// Returning false skips the original call whenever Unkillable.IsNewt accepts the component.
     /// </summary>
     private static bool Prefix(RoR2.HealthComponent __instance) => !Unkillable.IsNewt(__instance);
+}
+
+[HarmonyLib.HarmonyPatch(typeof(KickFromShop), nameof(KickFromShop.OnEnter))]
+internal static class KickPatch
+{
+    /// <summary>
+    /// Cleared at each stage begin; once set, leaving the Bazaar gets no farewell.
+    /// </summary>
+    internal static bool kickedThisStage;
+    /// <summary>
+    /// Set by the tricorn just before it queues the kick, as Newt has already laughed.
+    /// </summary>
+    internal static bool quietOnce;
+
+    private static void Postfix()
+    {
+        if (!NetworkServer.active) return;
+        kickedThisStage = true;
+        if (!quietOnce) NewtVoice.Say(NewtVoice.Kick, 0.5f);
+        quietOnce = false;
+    }
 }

@@ -12,7 +12,6 @@ using HarmonyLib;
 using R2API.Networking;
 using R2API.Networking.Interfaces;
 using RoR2;
-using RoR2.Networking;
 using RoR2.UI;
 using UnityEngine;
 using UnityEngine.Networking;

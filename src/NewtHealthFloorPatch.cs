@@ -4,7 +4,6 @@
  */
 using HarmonyLib;
 using RoR2;
-using RoR2.Networking;
 using RoR2.UI;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -155,7 +155,7 @@ namespace NewtsBargain
         /// Uses the network id of the inventory's object so counts survive across calls;
         /// inventories with no NetworkIdentity all map to 0 and share one count.
         /// </summary>
-        static uint Key(Inventory inv)
+        internal static uint Key(Inventory inv)
         {
             var ni = inv ? inv.GetComponent<NetworkIdentity>() : null;
             return ni ? ni.netId.Value : 0;
@@ -310,7 +310,7 @@ namespace NewtsBargain
         /// Only player-controlled masters have a network user; for others this is null and
         /// CoinCount reads 0.
         /// </summary>
-        static NetworkUser UserOf(Inventory inv)
+        internal static NetworkUser UserOf(Inventory inv)
         {
             var master = inv ? inv.GetComponent<CharacterMaster>() : null;
             var pcmc = master ? master.playerCharacterMasterController : null;

@@ -518,6 +518,7 @@ namespace NewtsBargain
                 if (!go || !who) return;
                 picker.OnInteractionBegin(who);
                 janitor.opened = true;
+                if (openedThisVisit.Add(Trade.Key(inv))) NewtVoice.Say(NewtVoice.MenuOpen, 0.3f, Trade.UserOf(inv));
             });
         }
 
