@@ -174,7 +174,8 @@ namespace NewtsBargain
             };
         }
 
-        static bool Looped() => Run.instance && Run.instance.loopClearCount > 0;
+        // Past the fifth stage: the Bazaar after stage 5 still belongs to the first loop.
+        static bool Looped() => Run.instance && Run.instance.stageClearCount > Run.stagesPerLoop;
 
         /// <summary>
         /// A client answers from the last NewtTalkState for the key, or as the server would for a
@@ -248,7 +249,7 @@ namespace NewtsBargain
                 if (lore.Count > 0) return lore.ToArray();
             }
             // How far the run has come: stage 1, stages 2-3, stage 4 and stage 5 of this loop.
-            int stage = Run.instance ? Math.Max(0, Run.instance.stageClearCount - 1) % 5 : 0;
+            int stage = Run.instance ? Math.Max(0, Run.instance.stageClearCount - 1) % Run.stagesPerLoop : 0;
             int step = stage == 0 ? 0 : stage <= 2 ? 1 : stage == 3 ? 2 : 3;
             var master = inv.GetComponent<CharacterMaster>();
             var body = master ? master.GetBody() : null;

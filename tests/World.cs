@@ -106,8 +106,10 @@ namespace NewtsBargain.Tests
         internal static Inventory Inv(CharacterBody player) => player.master.inventory;
         internal static string Log => string.Join("\n", Chat.readOnlyLog);
 
-        /// <summary>Newt's lines in his tongue, each line's tongue column without the markup Send adds.</summary>
-        internal static bool SaidAny(Line[] lines) => lines.Any(l => Plain(Log).Contains(Plain(l.Tongue)) || Plain(Log).Contains(Plain(l.English)));
+        /// <summary>Whether the chat holds one of the lines, in his tongue or in English, without the markup Send adds;
+        /// case is ignored since his English capitalises "the void".</summary>
+        internal static bool SaidAny(Line[] lines) => lines.Any(l => Plain(Log).Contains(Plain(l.Tongue), StringComparison.OrdinalIgnoreCase)
+                                                                     || Plain(Log).Contains(Plain(l.English), StringComparison.OrdinalIgnoreCase));
 
         /// <summary>Drops the rich-text tags so a line can be compared with a table's text.</summary>
         internal static string Plain(string s) => System.Text.RegularExpressions.Regex.Replace(

@@ -1,9 +1,30 @@
 /* Stand-in for the other mod Enemies Returns (EnemiesReturns.Behaviors.Judgement.Newt): NewtTrader, its
-   own once-only stone trade on Newt: the activator hands over its stones and gets itemToGive. */
+   own once-only stone trade on Newt: the activator hands over its stones and gets itemToGive; and the mod's
+   content pack with those two items, the stone (TradableRock) and the promise (LunarFlower). */
 using System.Runtime.CompilerServices;
 using RoR2;
 using UnityEngine;
 using UnityEngine.Networking;
+
+namespace EnemiesReturns
+{
+    // The mod's items; its tokens carry the mod's prefix. Core's content load adds this pack.
+    public class EnemiesReturnsContent : GameContentPack
+    {
+        public override string identifier => "com.Viliger.EnemiesReturns";
+
+        protected override void Build()
+        {
+            Items(null, "TradableRock|NoTier|Unassuming Stone", "LunarFlower|NoTier|Brother's Promise");
+            foreach (var item in pack.itemDefs)
+            {
+                string english = Language.GetString(item.nameToken);
+                item.nameToken = "ENEMIES_RETURNS_JUDGEMENT_ITEM_" + item.name.ToUpperInvariant() + "_NAME";
+                English(item.nameToken, english);
+            }
+        }
+    }
+}
 
 namespace EnemiesReturns.Behaviors.Judgement.Newt
 {

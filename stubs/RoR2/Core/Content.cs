@@ -73,7 +73,8 @@ public static class ContentManager
     internal static void LoadContent()
     {
         UiContent.Register();
-        var providers = new List<IContentPackProvider> { new RoR2Content(), new DLC1Content() };
+        // The game's packs, then the other mod Enemies Returns' (its items), as its plug-in would add it.
+        var providers = new List<IContentPackProvider> { new RoR2Content(), new DLC1Content(), new EnemiesReturns.EnemiesReturnsContent() };
         collectContentPackProviders?.Invoke(providers.Add);
         foreach (var p in providers) Step(p.LoadStaticContentAsync(new LoadStaticContentAsyncArgs()));
         foreach (var p in providers)

@@ -66,8 +66,6 @@ public class Run : MonoBehaviour
         availableVoidTier3DropList = new(), availableVoidBossDropList = new(),
         availableHexTierDropList = new();   // the stand-in's catalog has no hex-tier items
 
-    public int loopClearCount => stageClearCount / stagesPerLoop;
-
     // The host may change seed and enabledExpansions before Start.
     void Awake()
     {
@@ -217,19 +215,12 @@ public class SceneExitController : MonoBehaviour
 public abstract class PickupDropTable : ScriptableObject
 {
     static readonly List<PickupDropTable> instancesList = new();
-    protected bool generated;
 
     void OnEnable() { instancesList.Add(this); }
     void OnDisable() { instancesList.Remove(this); }
 
     protected abstract void Regenerate(Run run);
-    protected abstract PickupIndex Pick(Xoroshiro128Plus rng);
-
-    public PickupIndex GenerateDrop(Xoroshiro128Plus rng)
-    {
-        if (!generated && Run.instance) Regenerate(Run.instance);
-        return Pick(rng);
-    }
+    public abstract PickupIndex GenerateDrop(Xoroshiro128Plus rng);
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static void RegenerateAll(Run run)
@@ -242,7 +233,8 @@ public abstract class PickupDropTable : ScriptableObject
 public class BasicPickupDropTable : PickupDropTable
 {
     public float tier1Weight, tier2Weight, tier3Weight, bossWeight, lunarItemWeight, lunarEquipmentWeight, lunarCombinedWeight, equipmentWeight;
-    readonly List<(PickupIndex pickup, float weight)> choices = new List<(PickupIndex, float)>();
+    readonly List<(PickupIndex pickup, float weight)> choices = new();
+    bool generated;
 
     protected override void Regenerate(Run run)
     {
@@ -259,8 +251,10 @@ public class BasicPickupDropTable : PickupDropTable
         if (weight > 0f) foreach (var p in list) choices.Add((p, weight / list.Count));
     }
 
-    protected override PickupIndex Pick(Xoroshiro128Plus rng)
+    // A table made during a run fills itself from the run on first use.
+    public override PickupIndex GenerateDrop(Xoroshiro128Plus rng)
     {
+        if (!generated && Run.instance) Regenerate(Run.instance);
         float total = 0f;
         foreach (var c in choices) total += c.weight;
         float roll = rng.nextNormalizedFloat * total;

@@ -1,0 +1,280 @@
+/*
+ * Jobs 2-5, the trades with Newt, played through the barter menu: the Elegy for a Pearl (its drop,
+ * line and achievement; the menu's opening remark once per visit, issue 7), Refine, Purify (its
+ * stomp and the lightning on clients, issue 6) and the other mod's stone trade. Then the rules they
+ * rest on (issue 8): the deal order with no picker and the per-visit limits, the purify price by
+ * tier, and the three network messages read back in the order they were written.
+ */
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using EnemiesReturns.Behaviors.Judgement.Newt;
+using HarmonyLib;
+using NewtsBargain;
+using RoR2;
+using RoR2.UI;
+using UnityEngine;
+using UnityEngine.Networking;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace NewtsBargain.Tests
+{
+    public class TradeTests
+    {
+        static ItemIndex I(string name) => ItemCatalog.FindItemIndex(name);
+        static int N(Inventory inv, string name) => inv.GetItemCountPermanent(I(name));
+        static PickupIndex P(string item) => PickupCatalog.FindPickupIndex(I(item));
+
+        /// <summary>Uses Newt once and returns the barter menu if that opened it.</summary>
+        static PickupPickerPanel Menu(CharacterBody player, GameObject newt)
+        {
+            World.Use(player, newt, 1f);
+            return Object.FindObjectOfType<PickupPickerPanel>();
+        }
+
+        static int Index(PickupPickerPanel panel, PickupIndex pickup)
+            => Array.FindIndex(panel.pickerController.options, o => o.pickup.pickupIndex == pickup);
+        static bool Available(PickupPickerPanel panel, PickupIndex pickup) => panel.pickerController.options[Index(panel, pickup)].available;
+        static void Pick(PickupPickerPanel panel, PickupIndex pickup) => panel.pickerController.SubmitChoice(Index(panel, pickup));
+        static void Close(PickupPickerPanel panel) { Object.Destroy(panel.pickerController.gameObject); Time.Advance(0); }
+
+        /// <summary>How many of the table's lines are in the chat log.</summary>
+        static int Said(Line[] lines)
+            => lines.Sum(l => Regex.Matches(World.Plain(World.Log), Regex.Escape(World.Plain(l.Tongue))).Count);
+
+        [Fact]
+        public void PearlBuysTheElegyOncePerVisitAndGrantsTheAchievement()
+        {
+            var (player, newt) = World.Bazaar();
+            var inv = World.Inv(player);
+            inv.GiveItemPermanent(RoR2Content.Items.Pearl, 4);
+            // A profile that has not earned it yet, whatever other tests traded before.
+            var local = LocalUserManager.GetFirstLocalUser();
+            var oldProfile = local.userProfile;
+            local.userProfile = new UserProfile();
+            var achievement = new NewtsBargainAchievement
+            {
+                achievementDef = AchievementManager.GetAchievementDef("EvrotorNewtsBargain"),
+                localUser = local, userProfile = local.userProfile,
+            };
+            achievement.OnInstall();
+            try
+            {
+                Assert.Null(Menu(player, newt));             // the intro, which is also the visit's talk
+                var panel = Menu(player, newt);
+                Assert.NotNull(panel);
+                Assert.True(Available(panel, World.Elegy));
+                Assert.Equal(1, Said(NewtVoice.MenuOpen));
+
+                Pick(panel, World.Elegy);
+                Assert.Equal(3, inv.GetItemCountPermanent(RoR2Content.Items.Pearl));
+                Time.Advance(1f);
+                Assert.Empty(World.Dropped());
+                Time.Advance(0.5f);
+                Assert.Equal(new[] { World.Elegy }, World.Dropped());
+                Time.Advance(1f);
+                Assert.True(World.SaidAny(NewtVoice.PearlLines));
+                Assert.True(local.userProfile.HasAchievement("EvrotorNewtsBargain"));
+                Assert.True(local.userProfile.HasUnlockable(UnlockableCatalog.GetUnlockableDef("Items.Evrotor.ElegyOfExtinction")));
+
+                // Same visit: the menu opens for the refine, the Elegy is spent and nothing is remarked.
+                Chat.Clear();
+                panel = Menu(player, newt);
+                Assert.False(Available(panel, World.Elegy));
+                Assert.Equal(0, Said(NewtVoice.MenuOpen));
+                Close(panel);
+
+                // The next visit: the first talk, then the menu with its remark and the Elegy again.
+                Chat.Clear();
+                World.Begin();
+                Assert.Null(Menu(player, newt));
+                panel = Menu(player, newt);
+                Assert.Equal(1, Said(NewtVoice.MenuOpen));
+                Assert.True(Available(panel, World.Elegy));
+            }
+            finally
+            {
+                achievement.OnUninstall();
+                local.userProfile = oldProfile;
+            }
+        }
+
+        [Fact]
+        public void ThreePearlsRefineIntoAnIrradiantPearlOncePerVisit()
+        {
+            var (player, newt) = World.Bazaar();
+            var inv = World.Inv(player);
+            inv.GiveItemPermanent(RoR2Content.Items.Pearl, 3);
+            var shiny = World.Pickup(RoR2Content.Items.ShinyPearl);
+            Menu(player, newt);
+            Pick(Menu(player, newt), shiny);
+            Time.Advance(1.5f);
+            Assert.Equal(0, inv.GetItemCountPermanent(RoR2Content.Items.Pearl));
+            Assert.Equal(new[] { shiny }, World.Dropped());
+            Assert.True(World.SaidAny(NewtVoice.RefineLines));
+
+            inv.GiveItemPermanent(RoR2Content.Items.Pearl, 3);
+            Assert.False(Available(Menu(player, newt), shiny));
+        }
+
+        [Fact]
+        public void PurifyTurnsTheStackBackAndNewtStompsWithLightning()
+        {
+            var (player, newt) = World.Bazaar();
+            var inv = World.Inv(player);
+            var user = Trade.UserOf(inv);
+            inv.GiveItemPermanent(I("MissileVoid"), 3);
+            inv.GiveItemPermanent(RoR2Content.Items.ScrapGreen, 1);
+            user.AwardLunarCoins(4);
+            Menu(player, newt);
+            Pick(Menu(player, newt), P("MissileVoid"));
+            Assert.Equal((0, 3, 0, 1u), (N(inv, "MissileVoid"), N(inv, "Missile"), N(inv, "ScrapGreen"), user.lunarCoins));
+
+            // The effect message (mode 4) reached this host's client: he stomps and the strike lands once at him.
+            Assert.NotNull(newt.GetComponent<StompLightning>());
+            Time.Advance(1.5f);
+            var strikes = Object.FindObjectsOfType<GameObject>().Where(g => g.name.StartsWith("LightningStrikeImpact")).ToArray();
+            Assert.Single(strikes);
+            Assert.True(Vector3.Distance(strikes[0].transform.position, newt.transform.position) < 0.5f);
+            Assert.Null(newt.GetComponent<StompLightning>());
+            Assert.True(World.SaidAny(NewtVoice.PurifyLines));
+
+            inv.GiveItemPermanent(I("BearVoid"), 1);
+            inv.GiveItemPermanent(RoR2Content.Items.ScrapWhite, 1);
+            user.AwardLunarCoins(3);
+            Assert.Null(Menu(player, newt));                 // purify is spent: small talk only
+            Assert.Equal(1, N(inv, "BearVoid"));
+        }
+
+        [Fact]
+        public void TheOtherModsStoneTradeGoesThroughTheMenu()
+        {
+            var (player, newt) = World.Bazaar();
+            var inv = World.Inv(player);
+            // Newt as that mod builds him: its trader is the one interactable, so ours isn't added.
+            Object.DestroyImmediate(newt.GetComponent<PearlTrader>());
+            var trader = newt.AddComponent<NewtTrader>();
+            trader.itemToTake = ItemCatalog.GetItemDef(I("TradableRock"));
+            trader.itemToGive = ItemCatalog.GetItemDef(I("LunarFlower"));
+            trader.available = true;
+            inv.GiveItemPermanent(I("TradableRock"), 2);
+
+            Assert.Null(Menu(player, newt));                 // the intro comes first, nothing traded
+            Assert.Equal(2, N(inv, "TradableRock"));
+            Pick(Menu(player, newt), P("LunarFlower"));
+            Time.Advance(1.5f);
+            Assert.Equal((0, 0), (N(inv, "TradableRock"), N(inv, "LunarFlower")));
+            Assert.Equal(new[] { P("LunarFlower") }, World.Dropped());
+            Assert.False(trader.available);
+            Assert.True(World.SaidAny(NewtVoice.RockLines));
+
+            inv.GiveItemPermanent(I("TradableRock"), 1);
+            Assert.Null(Menu(player, newt));                 // his offer is closed: small talk only
+            Assert.Single(World.Dropped());
+        }
+
+        [Fact]
+        public void WithoutAPickerEachUseRunsTheNextDealInOrderOncePerVisit()
+        {
+            var field = AccessTools.Field(typeof(TradeMenu), "pickerPrefab");
+            var picker = field.GetValue(null);
+            field.SetValue(null, null);
+            try
+            {
+                var (player, newt) = World.Bazaar();
+                var inv = World.Inv(player);
+                inv.GiveItemPermanent(RoR2Content.Items.Pearl, 4);
+                inv.GiveItemPermanent(I("MissileVoid"), 1);
+                inv.GiveItemPermanent(RoR2Content.Items.ScrapGreen, 1);
+                Trade.UserOf(inv).AwardLunarCoins(3);
+                Assert.Equal(Trade.Deal.Elegy, Trade.NextDeal(inv));
+                World.Use(player, newt);                     // the intro
+                World.Use(player, newt);
+                Assert.Null(Object.FindObjectOfType<PickupPickerPanel>());
+                Assert.Equal(new[] { World.Elegy }, World.Dropped());
+                Assert.Equal(Trade.Deal.Purify, Trade.NextDeal(inv));
+                World.Use(player, newt);
+                Assert.Equal(1, N(inv, "Missile"));
+                Assert.Equal(Trade.Deal.Refine, Trade.NextDeal(inv));
+                World.Use(player, newt);
+                Assert.Equal(0, inv.GetItemCountPermanent(RoR2Content.Items.Pearl));
+                Assert.Contains(World.Pickup(RoR2Content.Items.ShinyPearl), World.Dropped());
+
+                // Each limit is spent for this visit and back at the next.
+                inv.GiveItemPermanent(RoR2Content.Items.Pearl, 3);
+                inv.GiveItemPermanent(I("BearVoid"), 1);
+                inv.GiveItemPermanent(RoR2Content.Items.ScrapWhite, 1);
+                Trade.UserOf(inv).AwardLunarCoins(3);
+                Assert.Equal(Trade.Deal.None, Trade.NextDeal(inv));
+                World.Begin();
+                Assert.Equal(Trade.Deal.Elegy, Trade.NextDeal(inv));
+                Assert.True(Trade.RefineAvailable(inv));
+                Assert.True(Trade.PurifyOffered(inv) && Trade.VoidToPurify(inv) == I("BearVoid"));
+            }
+            finally { field.SetValue(null, picker); }
+        }
+
+        [Fact]
+        public void PurifyPriceFollowsTheVoidTierAndTurnsTheWholeStack()
+        {
+            var (player, newt) = World.Bazaar();
+            var inv = World.Inv(player);
+            var user = Trade.UserOf(inv);
+            foreach (var (item, scrap, back, coins, wrongScrap) in new[] {
+                ("BearVoid", "ScrapWhite", "Bear", 3u, "ScrapGreen"), ("MissileVoid", "ScrapGreen", "Missile", 3u, "ScrapWhite"),
+                ("ExtraLifeVoid", "ScrapRed", "ExtraLife", 5u, "ScrapYellow"), ("VoidMegaCrabItem", "ScrapYellow", "Knurl", 5u, "ScrapRed") })
+            {
+                inv.GiveItemPermanent(I(item), 2);
+                inv.GiveItemPermanent(I(wrongScrap), 1);
+                user.AwardLunarCoins(coins);
+                Trade.DoPurify(newt, inv, I(item), I(back));         // the wrong scrap: nothing taken
+                inv.RemoveItemPermanent(I(wrongScrap), 1);
+                inv.GiveItemPermanent(I(scrap), 1);
+                user.DeductLunarCoins(1);
+                Assert.False(Trade.CanAfford(inv, I(item)));
+                Trade.DoPurify(newt, inv, I(item), I(back));         // one coin short: nothing taken
+                Assert.Equal((2, 1, coins - 1), (N(inv, item), N(inv, scrap), user.lunarCoins));
+
+                user.AwardLunarCoins(1);
+                Assert.True(Trade.CanAfford(inv, I(item)));
+                Trade.DoPurify(newt, inv, I(item), I(back));
+                Assert.Equal((0, 2, 0, 0u), (N(inv, item), N(inv, back), N(inv, scrap), user.lunarCoins));
+                inv.RemoveItemPermanent(I(back), 2);
+            }
+        }
+
+        [Fact]
+        public void MessagesAreReadInTheOrderTheyAreWritten()
+        {
+            var (player, newt) = World.Bazaar();
+            var inv = World.Inv(player);
+            T RoundTrip<T>(R2API.Networking.Interfaces.INetMessage sent) where T : R2API.Networking.Interfaces.INetMessage, new()
+            {
+                var writer = new NetworkWriter();
+                sent.Serialize(writer);
+                var got = new T();
+                got.Deserialize(new NetworkReader(writer.ToArray()));
+                return got;
+            }
+
+            RoundTrip<NewtFxMessage>(new NewtFxMessage(newt.GetComponent<NetworkIdentity>().netId, 4)).OnReceived();
+            Assert.NotNull(newt.GetComponent<StompLightning>());
+
+            var user = Trade.UserOf(inv);
+            RoundTrip<NewtChatMessage>(new NewtChatMessage(user.netId, "kept line", true)).OnReceived();
+            Time.Advance(13f);
+            Assert.Contains("kept line", World.Log);
+
+            var state = RoundTrip<NewtTalkState>(new NewtTalkState(Trade.Key(inv), false, true, false));
+            try
+            {
+                NetworkServer.active = false;
+                Assert.True(Talk.NeedsIntro(inv));           // a client's default for a new player
+                state.OnReceived();
+                Assert.Equal((false, true, false), (Talk.NeedsIntro(inv), Talk.CanChat(inv), Talk.FirstOfVisit(inv)));
+            }
+            finally { NetworkServer.active = true; }
+        }
+    }
+}
