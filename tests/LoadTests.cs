@@ -23,9 +23,10 @@ namespace NewtsBargain.Tests
                 Assert.Contains(key, cfg);
             Assert.DoesNotContain("LeftOver", cfg);
 
-            // Each registered message reaches its receiver; the talk state from the server is ignored on the host.
+            // Each message type is registered (an unregistered one is refused); the talk state is ignored on the host.
             new NewtFxMessage(newt.GetComponent<UnityEngine.Networking.NetworkIdentity>().netId, 3).Send(NetworkDestination.Clients);
             new NewtChatMessage(player.master.playerCharacterMasterController.networkUser.netId, "hello", true).Send(NetworkDestination.Clients);
+            new NewtTalkState(1, true, false, false).Send(NetworkDestination.Clients);
             Assert.Contains("hello", World.Log);
 
             var hc = newt.GetComponent<HealthComponent>();

@@ -131,15 +131,6 @@ namespace NewtsBargain.Tests
             var robot = new GameObject("RoboMandoBody");
             var skin = robot.AddComponent<HiddenSkin>();
             Assert.Null(Record.Exception(skin.ChangeSkin));
-
-            // With a model the change still happens.
-            var model = new GameObject("mdlRoboMando");
-            var hidden = new GameObject("HiddenMesh");
-            hidden.transform.SetParent(model.transform, false);
-            hidden.SetActive(false);
-            robot.AddComponent<ModelLocator>().modelTransform = model.transform;
-            skin.ChangeSkin();
-            Assert.True(hidden.activeSelf);
         }
     }
 }

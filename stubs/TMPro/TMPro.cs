@@ -72,7 +72,6 @@ namespace TMPro
             Layout();
             UpdateVertexData(TMP_VertexDataUpdateFlags.All);
         }
-        public void UpdateVertexData() => UpdateVertexData(TMP_VertexDataUpdateFlags.All);
         public void UpdateVertexData(TMP_VertexDataUpdateFlags flags)
         {
             foreach (TMP_MeshInfo m in textInfo.meshInfo)

@@ -1,6 +1,6 @@
 /* Stand-in for the Unity engine (UnityEngine.AddressableAssets, UnityEngine.ResourceManagement.AsyncOperations):
    Addressables.LoadAssetAsync over a key -> asset registry that the game stand-ins fill through the internal
-   Addressables.Register; loads complete at once, an unknown key (or another asset type) gives a null Result. */
+   Addressables.Register; loads complete at once, an unknown key (or another asset type) gives a null result. */
 using System.Collections.Generic;
 using UnityEngine.ResourceManagement.AsyncOperations;
 
@@ -25,8 +25,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
     {
         readonly TObject result;
         internal AsyncOperationHandle(TObject result) { this.result = result; }
-        public TObject Result => result;
-        public bool IsDone => true;
         public TObject WaitForCompletion() => result;
     }
 }

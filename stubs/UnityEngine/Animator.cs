@@ -9,11 +9,9 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal string m_Name, m_Layer;
-        internal float m_Time, m_Speed;
+        internal float m_Time;
         public bool IsName(string name) => name == m_Name || name == m_Layer + "." + m_Name;
         public float normalizedTime => m_Time;
-        public float length => 1f;
-        public float speed => m_Speed;
     }
 
     public class Animator : Behaviour
@@ -65,7 +63,7 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             Layer l = m_Layers[layerIndex];
-            return new AnimatorStateInfo { m_Name = l.current, m_Layer = l.name, m_Time = Norm(l), m_Speed = Rate(l.current) };
+            return new AnimatorStateInfo { m_Name = l.current, m_Layer = l.name, m_Time = Norm(l) };
         }
 
         public void SetFloat(string name, float value)
@@ -73,6 +71,5 @@ namespace UnityEngine
             foreach (Layer l in m_Layers) if (name == l.current + ".playbackRate") { l.startNorm = Norm(l); l.startTime = Time.now; }
             m_Floats[name] = value;
         }
-        public float GetFloat(string name) => m_Floats.TryGetValue(name, out float v) ? v : 0f;
     }
 }

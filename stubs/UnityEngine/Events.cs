@@ -66,8 +66,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => AddDelegate(call);
-        public void RemoveListener(UnityAction call) => RemoveDelegate(call);
-        public void Invoke() { InvokePersistent(); foreach (Delegate d in m_Runtime.ToArray()) ((UnityAction)d)(); }
     }
 
     [Serializable]

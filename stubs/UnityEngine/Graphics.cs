@@ -29,7 +29,6 @@ namespace UnityEngine
             Array.Fill(pixels, Color.white);
         }
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color; }
-        public Color GetPixel(int x, int y) => pixels[Math.Clamp(y, 0, height - 1) * width + Math.Clamp(x, 0, width - 1)];
         public void Apply() { }
     }
 
@@ -55,16 +54,10 @@ namespace UnityEngine
         public Color32[] colors32 { get => (Color32[])m_Colors32.Clone(); set => m_Colors32 = (Color32[])value.Clone(); }
     }
 
-    public class Renderer : Component
-    {
-        public bool enabled { get; set; } = true;
-    }
+    public class Renderer : Component { }
     public class MeshRenderer : Renderer { }
 
-    public class Collider : Component
-    {
-        public bool enabled { get; set; } = true;
-    }
+    public class Collider : Component { }
     public class BoxCollider : Collider { }
     public sealed class Light : Behaviour { }
     public sealed class ParticleSystem : Component { }

@@ -1,5 +1,5 @@
-/* Stand-in for the Unity engine (UnityEngine.Networking, the old UNet): NetworkServer/NetworkClient state set by
-   the host, spawning and netId lookup, NetworkIdentity (unique netId once live or spawned), NetworkInstanceId,
+/* Stand-in for the Unity engine (UnityEngine.Networking, the old UNet): NetworkServer state set by the host,
+   spawning and netId lookup, NetworkIdentity (unique netId once live or spawned), NetworkInstanceId,
    NetworkBehaviour, and NetworkWriter/NetworkReader writing real little-endian bytes (strings: ushort byte
    length + UTF-8). */
 using System;
@@ -14,7 +14,6 @@ namespace UnityEngine.Networking
         readonly uint m_Value;
         public NetworkInstanceId(uint value) { m_Value = value; }
         public uint Value => m_Value;
-        public static readonly NetworkInstanceId Invalid = new NetworkInstanceId(uint.MaxValue);
         public bool IsEmpty() => m_Value == 0;
         public static bool operator ==(NetworkInstanceId a, NetworkInstanceId b) => a.m_Value == b.m_Value;
         public static bool operator !=(NetworkInstanceId a, NetworkInstanceId b) => a.m_Value != b.m_Value;
@@ -33,10 +32,6 @@ namespace UnityEngine.Networking
         public static GameObject FindLocalObject(NetworkInstanceId netId) =>
             NetworkIdentity.live.TryGetValue(netId.Value, out NetworkIdentity id) && id ? id.gameObject : null;
     }
-    public static class NetworkClient
-    {
-        public static bool active { get; set; }
-    }
     public static class ClientScene
     {
         public static GameObject FindLocalObject(NetworkInstanceId netId) => NetworkServer.FindLocalObject(netId);
@@ -48,7 +43,6 @@ namespace UnityEngine.Networking
         static uint nextId;
         [NonSerialized] NetworkInstanceId m_NetId;
         public NetworkInstanceId netId => m_NetId;
-        public bool isLocalPlayer { get; internal set; }
         internal void Assign()
         {
             if (!m_NetId.IsEmpty()) return;
@@ -63,9 +57,6 @@ namespace UnityEngine.Networking
     {
         public NetworkIdentity netIdentity => GetComponent<NetworkIdentity>();
         public NetworkInstanceId netId { get { var id = netIdentity; return id ? id.netId : default; } }
-        public bool isServer => NetworkServer.active;
-        public bool isClient => NetworkClient.active;
-        public bool isLocalPlayer { get { var id = netIdentity; return id && id.isLocalPlayer; } }
     }
 
     public class NetworkWriter
@@ -75,10 +66,8 @@ namespace UnityEngine.Networking
         public NetworkWriter() { w = new BinaryWriter(stream, new UTF8Encoding(false)); }
         public byte[] ToArray() { w.Flush(); return stream.ToArray(); }
         public void Write(uint value) => w.Write(value);
-        public void Write(int value) => w.Write(value);
         public void Write(bool value) => w.Write(value);
         public void Write(byte value) => w.Write(value);
-        public void Write(float value) => w.Write(value);
         public void Write(string value)
         {
             byte[] b = Encoding.UTF8.GetBytes(value ?? "");
@@ -94,10 +83,8 @@ namespace UnityEngine.Networking
         readonly BinaryReader r;
         public NetworkReader(byte[] buffer) { r = new BinaryReader(new MemoryStream(buffer ?? Array.Empty<byte>(), false), Encoding.UTF8); }
         public uint ReadUInt32() => r.ReadUInt32();
-        public int ReadInt32() => r.ReadInt32();
         public bool ReadBoolean() => r.ReadBoolean();
         public byte ReadByte() => r.ReadByte();
-        public float ReadSingle() => r.ReadSingle();
         public string ReadString()
         {
             int n = r.ReadUInt16();

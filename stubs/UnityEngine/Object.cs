@@ -31,7 +31,6 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
 
         public static void Destroy(Object obj) => Engine.ScheduleDestroy(obj, 0f);
-        public static void Destroy(Object obj, float t) => Engine.ScheduleDestroy(obj, t);
         public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 
         public static Object Instantiate(Object original) => Cloner.Clone(original, null, true, null, null);
@@ -116,8 +115,6 @@ namespace UnityEngine
         }
 
         public Transform transform => m_Transform;
-        public GameObject gameObject => this;
-        public bool activeSelf => m_Active;
         public bool activeInHierarchy => IsActive(false);
         public void SetActive(bool value)
         {
@@ -164,14 +161,7 @@ namespace UnityEngine
         public T[] GetComponents<T>() => Collect<T>(false, true).ToArray();
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) { var l = Collect<T>(true, includeInactive); return l.Count > 0 ? l[0] : default; }
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => Collect<T>(true, includeInactive).ToArray();
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = m_Transform; t != null; t = t.parent)
-                if (t.m_GameObject.IsActive(true) && t.m_GameObject.GetComponent(typeof(T)) is T c) return c;
-            return default;
-        }
 
         // Depth-first from this object; without includeInactive, inactive objects (and their children) are skipped.
         List<T> Collect<T>(bool children, bool includeInactive)
@@ -198,12 +188,9 @@ namespace UnityEngine
         internal override void SetName(string v) { if (m_GameObject != null) m_GameObject.name = v; else base.SetName(v); }
         public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-        public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => m_GameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => m_GameObject.GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
     }
 
     public class Behaviour : Component
@@ -222,8 +209,6 @@ namespace UnityEngine
     {
         [NonSerialized] internal bool m_Started;
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopAllCoroutines() => Engine.StopCoroutines(this);
     }
 
     public class ScriptableObject : Object

@@ -1,5 +1,5 @@
 /* Stand-in for the Unity engine (UnityEngine): Transform (hierarchy with Find by "a/b/c" paths, sibling order,
-   local and world position/rotation/scale) and RectTransform (anchors, pivot, size, anchored position, rect). */
+   world position/rotation, local and world scale) and RectTransform (anchors, pivot, size, anchored position, rect). */
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,8 +15,6 @@ namespace UnityEngine
         Quaternion m_LocalRotation = Quaternion.identity;
         Vector3 m_LocalScale = Vector3.one;
 
-        public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
-        public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
         public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
         public Vector3 position
         {
@@ -43,8 +41,6 @@ namespace UnityEngine
             get => GameObject.IsHolder(m_Parent) ? null : m_Parent;
             set => SetParent(value, true);
         }
-        public int childCount => m_Children.Count;
-        public Transform GetChild(int index) => m_Children[index];
         public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
         public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
 

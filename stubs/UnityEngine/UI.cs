@@ -27,9 +27,5 @@ namespace UnityEngine.UI
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
     }
 
-    public class Selectable : UIBehaviour
-    {
-        bool m_Interactable = true;
-        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
-    }
+    public class Selectable : UIBehaviour { }
 }

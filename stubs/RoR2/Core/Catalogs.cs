@@ -91,7 +91,6 @@ namespace RoR2
         public float decayValue;   // above 0 for a temporary item
         public static readonly UniquePickup none = new UniquePickup(PickupIndex.none);
         public UniquePickup(PickupIndex pickupIndex) { this.pickupIndex = pickupIndex; decayValue = 0f; }
-        public bool isValid => pickupIndex.isValid;
     }
 
     public static class ItemCatalog

@@ -21,7 +21,6 @@ public class Inventory : MonoBehaviour
     static bool Valid(ItemIndex index) => index >= 0 && (int)index < ItemCatalog.itemCount;
     public int GetItemCountPermanent(ItemIndex index) => Valid(index) && stacks != null ? stacks[(int)index] : 0;
     public int GetItemCountPermanent(ItemDef def) => def ? GetItemCountPermanent(def.itemIndex) : 0;
-    public int GetItemCountTemp(ItemIndex index) => Valid(index) && tempStacks != null ? tempStacks[(int)index] : 0;
 
     public void GiveItemPermanent(ItemIndex index, int count = 1)
     {
@@ -117,9 +116,7 @@ public class PlayerCharacterMasterController : MonoBehaviour
 [RequireComponent(typeof(NetworkIdentity))]
 public class NetworkUser : NetworkBehaviour
 {
-    static readonly List<NetworkUser> instancesList = new();
     static readonly List<NetworkUser> localPlayers = new();
-    public static readonly ReadOnlyCollection<NetworkUser> readOnlyInstancesList = instancesList.AsReadOnly();
     public static readonly ReadOnlyCollection<NetworkUser> readOnlyLocalPlayersList = localPlayers.AsReadOnly();
 
     public PlayerCharacterMasterController masterController;
@@ -127,7 +124,6 @@ public class NetworkUser : NetworkBehaviour
     uint netLunarCoins;
     string nameOverride;
 
-    public CharacterMaster master => masterController ? masterController.master : null;
     public uint lunarCoins => netLunarCoins;
     public string userName
     {
@@ -141,13 +137,11 @@ public class NetworkUser : NetworkBehaviour
     // In one process every user is made here; those that find a local user without one are its local players.
     void OnEnable()
     {
-        instancesList.Add(this);
         foreach (var local in LocalUserManager.readOnlyLocalUsersList)
             if (!local.currentNetworkUser)
             {
                 localUser = local;
                 local.currentNetworkUser = this;
-                netIdentity.isLocalPlayer = true;
                 localPlayers.Add(this);
                 break;
             }
@@ -155,7 +149,6 @@ public class NetworkUser : NetworkBehaviour
 
     void OnDisable()
     {
-        instancesList.Remove(this);
         localPlayers.Remove(this);
         if (localUser != null && localUser.currentNetworkUser == this) localUser.currentNetworkUser = null;
         localUser = null;
@@ -371,5 +364,4 @@ public static class Util
 
     public static Quaternion QuaternionSafeLookRotation(Vector3 forward, Vector3 upwards)
         => forward == Vector3.zero ? Quaternion.identity : Quaternion.LookRotation(forward, upwards);
-    public static Quaternion QuaternionSafeLookRotation(Vector3 forward) => QuaternionSafeLookRotation(forward, Vector3.up);
 }

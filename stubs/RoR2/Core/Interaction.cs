@@ -136,12 +136,4 @@ public class ChestBehavior : MonoBehaviour
     {
         if (dropTable && Run.instance) currentPickup = new UniquePickup(dropTable.GenerateDrop(Run.instance.treasureRng));
     }
-
-    // Drops what it holds, once.
-    public void Open()
-    {
-        if (!NetworkServer.active || !currentPickup.isValid) return;
-        PickupDropletController.CreatePickupDroplet(currentPickup, transform.position + Vector3.up, Vector3.up * 20f + transform.forward * 2f, false);
-        currentPickup = UniquePickup.none;
-    }
 }

@@ -105,7 +105,6 @@ public class Run : MonoBehaviour
     public bool IsEquipmentAvailable(EquipmentIndex equipmentIndex) => availableEquipment.Contains(equipmentIndex);
 
     public bool GetEventFlag(string name) => eventFlags.Contains(name);
-    public void SetEventFlag(string name) { eventFlags.Add(name); }
 
     List<PickupIndex> DropListFor(ItemTier tier) => tier switch
     {

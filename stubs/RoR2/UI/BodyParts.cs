@@ -104,8 +104,5 @@ namespace RoR2
     }
 
     // Lets players ping the object.
-    public class PingInfoProvider : MonoBehaviour
-    {
-        public Sprite pingIconOverride;
-    }
+    public class PingInfoProvider : MonoBehaviour { }
 }

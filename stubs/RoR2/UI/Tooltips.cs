@@ -14,9 +14,6 @@ namespace RoR2.UI
         public string overrideBodyText;
         public Color titleColor;
         public Color bodyColor;
-
-        public string GetTitleText() => overrideTitleText ?? Language.GetString(titleToken ?? "");
-        public string GetBodyText() => overrideBodyText ?? Language.GetString(bodyToken ?? "");
     }
 
     // What a hovered element shows in its tooltip.
