@@ -121,15 +121,10 @@ namespace NewtsBargain
                 var attacker = __0 != null && __0.attacker ? __0.attacker.GetComponent<CharacterBody>() : null;
                 if (!attacker || !attacker.isPlayerControlled || !attacker.inventory) return;
                 int lenses = attacker.inventory.GetItemCountPermanent(DLC1Content.Items.CritGlassesVoid);
-                if (lenses <= 0)
-                {
-                    if (EveryOther.Speaks(attacker.gameObject)) NewtVoice.Say(NewtVoice.Tickle, 0.5f);
-                    return;
-                }
                 // The lens's own chance, rolled for its holder instead of for Newt.
-                if (!Util.CheckRoll(0.5f * lenses, attacker.master))
+                if (lenses <= 0 || !Util.CheckRoll(0.5f * lenses, attacker.master))
                 {
-                    if (EveryOther.Speaks(attacker.gameObject)) NewtVoice.Say(NewtVoice.LensWarning, 0.5f);
+                    if (EveryOther.Speaks(attacker.gameObject)) NewtVoice.Say(lenses > 0 ? NewtVoice.LensWarning : NewtVoice.Tickle, 0.5f);
                     return;
                 }
                 reflected.Add(attacker.gameObject);
@@ -254,9 +249,9 @@ namespace NewtsBargain
             var master = inv.GetComponent<CharacterMaster>();
             var body = master ? master.GetBody() : null;
             string name = body ? BodyCatalog.GetBodyName(body.bodyIndex) ?? "" : "";
-            if (Looped() && NewtVoice.CharacterLoop.TryGetValue(name, out Line[][] groups)) return groups[step];
-            if (!Looped() && NewtVoice.CharacterStage.TryGetValue(name, out Line[] lines)) return new[] { lines[step] };
-            if (Looped()) return NewtVoice.TalkLoop;
+            if (Looped())
+                return NewtVoice.CharacterLoop.TryGetValue(name, out Line[][] groups) ? groups[step] : NewtVoice.TalkLoop;
+            if (NewtVoice.CharacterStage.TryGetValue(name, out Line[] lines)) return new[] { lines[step] };
             return step == 0 ? NewtVoice.TalkStage1 : step == 1 ? NewtVoice.TalkStage23 : NewtVoice.TalkStage45;
         }
 
