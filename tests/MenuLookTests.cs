@@ -7,7 +7,6 @@
  */
 using System;
 using System.Linq;
-using EnemiesReturns.Behaviors.Judgement.Newt;
 using RoR2;
 using RoR2.UI;
 using TMPro;
@@ -20,14 +19,6 @@ namespace NewtsBargain.Tests
 {
     public class MenuLookTests
     {
-        static ItemDef Item(string name) => ItemCatalog.GetItemDef(ItemCatalog.FindItemIndex(name));
-
-        static PickupPickerPanel Menu(CharacterBody player, GameObject newt)
-        {
-            World.Use(player, newt, 1f);
-            return Object.FindObjectOfType<PickupPickerPanel>();
-        }
-
         static TooltipProvider Tip(PickupPickerPanel panel, string title)
             => panel.GetComponentsInChildren<TooltipProvider>().Single(t => t.titleText == title);
 
@@ -44,11 +35,7 @@ namespace NewtsBargain.Tests
         {
             var (player, newt) = World.Bazaar();
             var inv = World.Inv(player);
-            // Newt as the other mod builds him, offering its promise for the stone.
-            Object.DestroyImmediate(newt.GetComponent<PearlTrader>());
-            var trader = newt.AddComponent<NewtTrader>();
-            trader.itemToTake = Item("TradableRock");
-            trader.itemToGive = Item("LunarFlower");
+            var trader = World.OtherModsTrader(newt);
             var local = LocalUserManager.GetFirstLocalUser();
             var oldProfile = local.userProfile;
             local.userProfile = new UserProfile();           // one that has never seen the promise
@@ -56,8 +43,8 @@ namespace NewtsBargain.Tests
             {
                 inv.GiveItemPermanent(RoR2Content.Items.Pearl, 1);
                 inv.GiveItemPermanent(trader.itemToTake, 1);
-                Menu(player, newt);                          // the intro
-                var panel = Menu(player, newt);
+                World.Menu(player, newt);                          // the intro
+                var panel = World.Menu(player, newt);
 
                 Color blue = new Color32(0xAF, 0xC8, 0xFF, 0xFF), deep = new Color32(0x4C, 0x70, 0xB0, 0xFF);
                 Assert.All(panel.coloredImages, i => Assert.Equal(blue, i.color));
@@ -87,7 +74,7 @@ namespace NewtsBargain.Tests
                 // Once the promise has been seen, it goes by its name.
                 Object.Destroy(panel.pickerController.gameObject);
                 inv.GiveItemPermanent(trader.itemToGive, 1);
-                Assert.Contains("Unassuming Stone → Brother's Promise", World.Plain(Tip(Menu(player, newt), "Brother's Promise").bodyText));
+                Assert.Contains("Unassuming Stone → Brother's Promise", World.Plain(Tip(World.Menu(player, newt), "Brother's Promise").bodyText));
             }
             finally { local.userProfile = oldProfile; }
         }
@@ -97,21 +84,21 @@ namespace NewtsBargain.Tests
         {
             var (player, newt) = World.Bazaar();
             World.Inv(player).GiveItemPermanent(RoR2Content.Items.Pearl, 1);
-            Menu(player, newt);                              // the intro
-            var picker = Menu(player, newt).pickerController;
+            World.Menu(player, newt);                              // the intro
+            var picker = World.Menu(player, newt).pickerController;
             Time.Advance(100f);
             Assert.True(picker);
             Time.Advance(20f);
             Assert.False(picker);
             Assert.Null(Object.FindObjectOfType<PickupPickerPanel>());
 
-            picker = Menu(player, newt).pickerController;
+            picker = World.Menu(player, newt).pickerController;
             player.transform.position = new Vector3(20000f, 0f, 0f);
             Time.Advance(1f);
             Assert.False(picker);
             player.transform.position = Vector3.zero;
 
-            picker = Menu(player, newt).pickerController;
+            picker = World.Menu(player, newt).pickerController;
             World.Begin("golemplains");
             Time.Advance(0.1f);
             Assert.False(picker);

@@ -8,7 +8,6 @@
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
-using EnemiesReturns.Behaviors.Judgement.Newt;
 using HarmonyLib;
 using NewtsBargain;
 using RoR2;
@@ -25,13 +24,6 @@ namespace NewtsBargain.Tests
         static ItemIndex I(string name) => ItemCatalog.FindItemIndex(name);
         static int N(Inventory inv, string name) => inv.GetItemCountPermanent(I(name));
         static PickupIndex P(string item) => PickupCatalog.FindPickupIndex(I(item));
-
-        /// <summary>Uses Newt once and returns the barter menu if that opened it.</summary>
-        static PickupPickerPanel Menu(CharacterBody player, GameObject newt)
-        {
-            World.Use(player, newt, 1f);
-            return Object.FindObjectOfType<PickupPickerPanel>();
-        }
 
         static int Index(PickupPickerPanel panel, PickupIndex pickup)
             => Array.FindIndex(panel.pickerController.options, o => o.pickup.pickupIndex == pickup);
@@ -61,8 +53,8 @@ namespace NewtsBargain.Tests
             achievement.OnInstall();
             try
             {
-                Assert.Null(Menu(player, newt));             // the intro, which is also the visit's talk
-                var panel = Menu(player, newt);
+                Assert.Null(World.Menu(player, newt));             // the intro, which is also the visit's talk
+                var panel = World.Menu(player, newt);
                 Assert.NotNull(panel);
                 Assert.True(Available(panel, World.Elegy));
                 Assert.Equal(1, Said(NewtVoice.MenuOpen));
@@ -80,7 +72,7 @@ namespace NewtsBargain.Tests
 
                 // Same visit: the menu opens for the refine, the Elegy is spent and nothing is remarked.
                 Chat.Clear();
-                panel = Menu(player, newt);
+                panel = World.Menu(player, newt);
                 Assert.False(Available(panel, World.Elegy));
                 Assert.Equal(0, Said(NewtVoice.MenuOpen));
                 Close(panel);
@@ -88,8 +80,8 @@ namespace NewtsBargain.Tests
                 // The next visit: the first talk, then the menu with its remark and the Elegy again.
                 Chat.Clear();
                 World.Begin();
-                Assert.Null(Menu(player, newt));
-                panel = Menu(player, newt);
+                Assert.Null(World.Menu(player, newt));
+                panel = World.Menu(player, newt);
                 Assert.Equal(1, Said(NewtVoice.MenuOpen));
                 Assert.True(Available(panel, World.Elegy));
             }
@@ -107,15 +99,15 @@ namespace NewtsBargain.Tests
             var inv = World.Inv(player);
             inv.GiveItemPermanent(RoR2Content.Items.Pearl, 3);
             var shiny = World.Pickup(RoR2Content.Items.ShinyPearl);
-            Menu(player, newt);
-            Pick(Menu(player, newt), shiny);
+            World.Menu(player, newt);
+            Pick(World.Menu(player, newt), shiny);
             Time.Advance(1.5f);
             Assert.Equal(0, inv.GetItemCountPermanent(RoR2Content.Items.Pearl));
             Assert.Equal(new[] { shiny }, World.Dropped());
             Assert.True(World.SaidAny(NewtVoice.RefineLines));
 
             inv.GiveItemPermanent(RoR2Content.Items.Pearl, 3);
-            Assert.False(Available(Menu(player, newt), shiny));
+            Assert.False(Available(World.Menu(player, newt), shiny));
         }
 
         [Fact]
@@ -127,8 +119,8 @@ namespace NewtsBargain.Tests
             inv.GiveItemPermanent(I("MissileVoid"), 3);
             inv.GiveItemPermanent(RoR2Content.Items.ScrapGreen, 1);
             user.AwardLunarCoins(4);
-            Menu(player, newt);
-            Pick(Menu(player, newt), P("MissileVoid"));
+            World.Menu(player, newt);
+            Pick(World.Menu(player, newt), P("MissileVoid"));
             Assert.Equal((0, 3, 0, 1u), (N(inv, "MissileVoid"), N(inv, "Missile"), N(inv, "ScrapGreen"), user.lunarCoins));
 
             // The effect message (mode 4) reached this host's client: he stomps and the strike lands once at him.
@@ -143,7 +135,7 @@ namespace NewtsBargain.Tests
             inv.GiveItemPermanent(I("BearVoid"), 1);
             inv.GiveItemPermanent(RoR2Content.Items.ScrapWhite, 1);
             user.AwardLunarCoins(3);
-            Assert.Null(Menu(player, newt));                 // purify is spent: small talk only
+            Assert.Null(World.Menu(player, newt));                 // purify is spent: small talk only
             Assert.Equal(1, N(inv, "BearVoid"));
         }
 
@@ -153,16 +145,13 @@ namespace NewtsBargain.Tests
             var (player, newt) = World.Bazaar();
             var inv = World.Inv(player);
             // Newt as that mod builds him: its trader is the one interactable, so ours isn't added.
-            Object.DestroyImmediate(newt.GetComponent<PearlTrader>());
-            var trader = newt.AddComponent<NewtTrader>();
-            trader.itemToTake = ItemCatalog.GetItemDef(I("TradableRock"));
-            trader.itemToGive = ItemCatalog.GetItemDef(I("LunarFlower"));
+            var trader = World.OtherModsTrader(newt);
             trader.available = true;
             inv.GiveItemPermanent(I("TradableRock"), 2);
 
-            Assert.Null(Menu(player, newt));                 // the intro comes first, nothing traded
+            Assert.Null(World.Menu(player, newt));                 // the intro comes first, nothing traded
             Assert.Equal(2, N(inv, "TradableRock"));
-            Pick(Menu(player, newt), P("LunarFlower"));
+            Pick(World.Menu(player, newt), P("LunarFlower"));
             Time.Advance(1.5f);
             Assert.Equal((0, 0), (N(inv, "TradableRock"), N(inv, "LunarFlower")));
             Assert.Equal(new[] { P("LunarFlower") }, World.Dropped());
@@ -170,7 +159,7 @@ namespace NewtsBargain.Tests
             Assert.True(World.SaidAny(NewtVoice.RockLines));
 
             inv.GiveItemPermanent(I("TradableRock"), 1);
-            Assert.Null(Menu(player, newt));                 // his offer is closed: small talk only
+            Assert.Null(World.Menu(player, newt));                 // his offer is closed: small talk only
             Assert.Single(World.Dropped());
         }
 

@@ -103,6 +103,23 @@ namespace NewtsBargain.Tests
             Time.Advance(wait);
         }
 
+        /// <summary>Uses Newt once and returns the barter menu if that opened it.</summary>
+        internal static RoR2.UI.PickupPickerPanel Menu(CharacterBody player, GameObject newt)
+        {
+            Use(player, newt, 1f);
+            return Object.FindObjectOfType<RoR2.UI.PickupPickerPanel>();
+        }
+
+        /// <summary>Newt as the other mod builds him: its trader, offering its promise for the stone, in place of ours.</summary>
+        internal static EnemiesReturns.Behaviors.Judgement.Newt.NewtTrader OtherModsTrader(GameObject newt)
+        {
+            Object.DestroyImmediate(newt.GetComponent<PearlTrader>());
+            var trader = newt.AddComponent<EnemiesReturns.Behaviors.Judgement.Newt.NewtTrader>();
+            trader.itemToTake = ItemCatalog.GetItemDef(ItemCatalog.FindItemIndex("TradableRock"));
+            trader.itemToGive = ItemCatalog.GetItemDef(ItemCatalog.FindItemIndex("LunarFlower"));
+            return trader;
+        }
+
         internal static Inventory Inv(CharacterBody player) => player.master.inventory;
         internal static string Log => string.Join("\n", Chat.readOnlyLog);
 
