@@ -326,7 +326,7 @@ namespace NewtsBargain {
                 if (hurt) {
                     // Builds a new value of the field's type from the hurtbox, which needs that
                     // type to have a constructor taking one.
-                    currentTarget.SetValue(__instance, Activator.CreateInstance(currentTarget.FieldType, hurt));
+                    currentTarget.SetValue(__instance, Activator.CreateInstance(currentTarget.FieldType, new object[] { hurt }));
                 }
 
                 // The reticle is set only when both the indicator and the prefab exist, and each

@@ -164,6 +164,9 @@ namespace NewtsBargain
             {
                 talked.Clear();
                 if (!NewtEvents.IsBazaar()) return;
+                // A new visit: each client hears that the first talk is due again.
+                foreach (var pc in PlayerCharacterMasterController.instances)
+                    if (pc && pc.master) Sync(pc.master.inventory);
                 PurifyHint.NoteArrival();
                 NewtVoice.Say(Looped() ? NewtVoice.GreetLoop : NewtVoice.Greet, 2f);
             };

@@ -21,8 +21,8 @@ internal static class Unlock
 {
     internal const string AchievementId = "EvrotorNewtsBargain";
     internal const string UnlockName = "Items.Evrotor.ElegyOfExtinction";
-    internal const string NameToken = "ACHIEVEMENT_BINMANEWTSBARGAIN_NAME";
-    internal const string DescToken = "ACHIEVEMENT_BINMANEWTSBARGAIN_DESCRIPTION";
+    internal const string NameToken = "ACHIEVEMENT_EVROTORNEWTSBARGAIN_NAME";
+    internal const string DescToken = "ACHIEVEMENT_EVROTORNEWTSBARGAIN_DESCRIPTION";
 
     /// <summary>
     /// A single instance is shared by the provider, which adds it to the pack, and by Attach, which

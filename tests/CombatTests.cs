@@ -2,17 +2,19 @@
  * Jobs 11-13, Newt under fire: he can't die (the health floor, Suicide/TrueKill/Die skipped for him
  * alone); a void lens turned on him kills its holder with the plug-in's death message, he counts as
  * a boss only during his own hit, and other hits leave the attacker alive; the tricorn aimed at him
- * puts its reticle on him, backfires, and he kicks the party out, with kicks remarked and ending the
- * stage's farewells.
+ * puts its reticle and the slot's target on him, backfires at its user, and he kicks the party out,
+ * with kicks remarked and ending the stage's farewells.
  */
 using System;
 using System.Linq;
 using System.Reflection;
 using EntityStates.NewtMonster;
+using HarmonyLib;
 using NewtsBargain;
 using RoR2;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace NewtsBargain.Tests
 {
@@ -38,9 +40,10 @@ namespace NewtsBargain.Tests
             Assert.Equal(1f, hc.health);
             Assert.True(hc.alive);
 
+            // another death keeps its own message: the plug-in's death quote is only for the void turned back
             player.healthComponent.Suicide();
             Assert.False(player.healthComponent.alive);
-            Assert.Contains("Player", World.Log);
+            Assert.DoesNotContain("lost to the void", World.Log);
         }
 
         static CharacterBody Lensed(CharacterBody player, int lenses)
@@ -99,9 +102,16 @@ namespace NewtsBargain.Tests
             var slot = player.GetComponent<EquipmentSlot>();
             Assert.True(Reticle(slot).active);
             Assert.True(Reticle(slot).targetTransform.IsChildOf(newt.transform));
+            var target = (HurtBox)Traverse.Create(slot).Field("currentTarget").Field("hurtBox").GetValue();
+            Assert.Same(newt, target.healthComponent.gameObject);
 
             Assert.True(slot.ExecuteIfReady());
             Time.Advance(1f);
+            // the backfire: the kill effect at the user, the hat and gun effects on the tricorn's displays
+            GameObject Effect(string name) => Object.FindObjectsOfType<GameObject>().Single(g => g.name.StartsWith(name));
+            Assert.Equal(player.corePosition, Effect("BossHunterKillEffect").transform.position);
+            Effect("BossHunterHatEffect");
+            Effect("BossHunterGunEffect");
             Assert.Equal(1f, player.healthComponent.health);
             Assert.Equal(DLC1Content.Equipment.BossHunterConsumed.equipmentIndex, World.Inv(player).currentEquipmentIndex);
             var machine = EntityStateMachine.FindByCustomName(newt, "Body");

@@ -2,7 +2,8 @@
  * Job 9, remarks on the Bazaar: Newt speaks when a player buys from a lunar cauldron or the Lunar Bud,
  * uses the other mod's Lunar Constructor, frees the Artificer, and when the party leaves by a portal,
  * with a pool of lines per destination (none for his own kick gate). Plus the rules: which cauldrons speak,
- * the Bud only now and then, and a Constructor accident's own line instead of the plain one.
+ * the Bud only now and then, and a Constructor accident's own line, for nothing or for what it gave,
+ * instead of the plain one.
  */
 using System.Linq;
 using EntityStates.LockedMage;
@@ -32,26 +33,25 @@ namespace NewtsBargain.Tests
             return Chat.readOnlyLog.Any();
         }
 
-        // The other mod's machine, whose uses go wrong this often (percent) and then give nothing.
-        static GameObject Constructor(float accidentChance)
+        // The other mod's machine, whose uses go wrong this often (percent) and then give a pickup this often,
+        // one that only lasts a while.
+        static GameObject Constructor(float accidentChance, float grantChance = 0f)
         {
             var go = Machine("LunarConstructor");
             var manager = go.AddComponent<LunarConstructor.ConstructorManager>();
             manager.accidentChance = accidentChance;
-            manager.grantChance = 0f;
+            manager.grantChance = grantChance;
+            manager.temporaryChance = 100f;
             return go;
         }
 
         [Fact]
-        public void NewtRemarksOnCauldronBudConstructorAndFreedArtificer()
+        public void NewtRemarksOnCauldronConstructorAndFreedArtificer()
         {
             var (player, _) = World.Bazaar();
 
             Buy(player, Machine("LunarCauldron, WhiteToGreen(Clone)"));
             Assert.True(World.SaidAny(NewtVoice.CauldronWhite), World.Log);
-
-            Buy(player, Machine("LunarShopTerminal(Clone)"));
-            Assert.True(World.SaidAny(NewtVoice.Bud), World.Log);
 
             Buy(player, Constructor(0f), 3f);
             Assert.True(World.SaidAny(NewtVoice.ConstructorUse), World.Log);
@@ -118,11 +118,16 @@ namespace NewtsBargain.Tests
             // the Bud speaks on its 1st and 4th use
             var bud = Machine("LunarShopTerminal");
             Assert.Equal(new[] { true, false, false, true }, Enumerable.Range(0, 4).Select(_ => Buy(player, bud)).ToArray());
+            Assert.True(World.SaidAny(NewtVoice.Bud), World.Log);
 
-            // a Lunar Constructor use that goes wrong and gives nothing gets its own line, not the plain one
+            // a Lunar Constructor use that goes wrong gets its own line, not the plain one: for nothing given,
+            // or for what it gave
             Buy(player, Constructor(100f), 3f);
             Assert.True(World.SaidAny(NewtVoice.ConstructorNone), World.Log);
             Assert.False(World.SaidAny(NewtVoice.ConstructorUse), World.Log);
+            Buy(player, Constructor(100f, 100f), 3f);
+            Assert.True(World.SaidAny(NewtVoice.ConstructorTemp), World.Log);
+            Assert.False(World.SaidAny(NewtVoice.ConstructorNone) || World.SaidAny(NewtVoice.ConstructorUse), World.Log);
         }
     }
 }

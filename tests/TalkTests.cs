@@ -1,12 +1,16 @@
 /*
  * Job 7, Talk to Newt: a new player's first use of Newt gives his intro (who they are, then the trade),
  * kept in the chat, with his talk animation; the prompt reads "Barter" only once the visit's first talk
- * is done. Then the rules it rests on: the greeting on arrival (looped or not), the "Newt speaks"
- * setting silencing him, a client answering from the talk state, and the order of small talk's hints.
+ * is done. Then the rules it rests on: the Artificer's intro, the greeting on arrival (looped or not),
+ * the "Newt speaks" setting silencing him, a client answering from the talk states the server sends,
+ * the order of small talk's hints, and the looped run's stone hint, lore and small talk.
  */
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using HarmonyLib;
 using NewtsBargain;
+using R2API.Networking.Interfaces;
 using RoR2;
 using RoR2.UI;
 using UnityEngine;
@@ -62,6 +66,20 @@ namespace NewtsBargain.Tests
         }
 
         [Fact]
+        public void TheArtificersIntroFollowsWhetherSheIsStillFrozenAndWhoCameWithHer()
+        {
+            foreach (var (frozen, company, line) in new[] { (true, false, NewtVoice.ArtificerStillFrozen),
+                         (false, false, NewtVoice.ArtificerAlone), (false, true, NewtVoice.ArtificerWithCompany) })
+            {
+                var (mage, newt) = World.Bazaar("MageBody");
+                if (frozen) new GameObject("LockedMage");
+                if (company) World.AddPlayer();
+                World.Use(mage, newt);
+                Assert.True(Said(line), World.Log);
+            }
+        }
+
+        [Fact]
         public void GreetsThePartyOnArrivalWithTheLoopGreetingOnceLooped()
         {
             foreach (int cleared in new[] { 5, 6 })
@@ -94,33 +112,54 @@ namespace NewtsBargain.Tests
             Assert.Empty(Chat.readOnlyLog);
         }
 
-        // A talk state as it reaches a client: written, read back and handled.
-        static void Arrive(NewtTalkState sent)
+        // The talk states the server sends its clients.
+        static readonly List<NewtTalkState> sent = new();
+        static void Capture(INetMessage message) { if (message is NewtTalkState state) sent.Add(state); }
+
+        // The last talk state sent, as it reaches a client: written, read back and handled with no server active.
+        static void Arrive()
         {
             var writer = new NetworkWriter();
-            sent.Serialize(writer);
+            sent[^1].Serialize(writer);
             var got = new NewtTalkState();
             got.Deserialize(new NetworkReader(writer.ToArray()));
+            NetworkServer.active = false;
             got.OnReceived();
         }
 
         [Fact]
-        public void AClientAnswersAsForANewPlayerUntilATalkStateArrives()
+        public void AClientAnswersFromTheLastTalkStateTheServerSent()
         {
-            var (player, newt) = World.Bazaar();
-            var inv = World.Inv(player);
-            inv.GiveItemPermanent(RoR2Content.Items.Pearl, 1);
-            World.Use(player, newt);   // the intro, on the server
-            var afterIntro = new NewtTalkState(Trade.Key(inv), Talk.NeedsIntro(inv), Talk.CanChat(inv), Talk.FirstOfVisit(inv));
+            var harmony = new Harmony("tests.talkstate");
+            harmony.Patch(AccessTools.Method(typeof(NetMessageExtensions), nameof(NetMessageExtensions.Send)),
+                prefix: new HarmonyMethod(typeof(TalkTests), nameof(Capture)));
             try
             {
+                var (player, newt) = World.Bazaar();
+                var inv = World.Inv(player);
+                inv.GiveItemPermanent(RoR2Content.Items.Pearl, 1);
+                World.Use(player, newt);   // the intro, on the server
                 NetworkServer.active = false;
-                Assert.Equal("Talk to Newt", Prompt(player, newt));
+                Assert.Equal("Talk to Newt", Prompt(player, newt));   // as for a new player, until a state arrives
                 Assert.Equal(Interactability.Available, Usable(player, newt));
-                Arrive(afterIntro);
+                Arrive();
                 Assert.Equal("Barter", Prompt(player, newt));
+
+                // The next visit: the first talk is due again on the server and on the client.
+                NetworkServer.active = true;
+                World.Begin();
+                var server = (Talk.NeedsIntro(inv), Talk.CanChat(inv), Talk.FirstOfVisit(inv));
+                Assert.Equal((false, true, true), server);
+                Arrive();
+                Assert.Equal(server, (Talk.NeedsIntro(inv), Talk.CanChat(inv), Talk.FirstOfVisit(inv)));
+                Assert.Equal("Talk to Newt", Prompt(player, newt));
             }
-            finally { NetworkServer.active = true; }
+            finally
+            {
+                NetworkServer.active = true;
+                harmony.UnpatchAll(harmony.Id);
+                sent.Clear();
+            }
         }
 
         [Fact]
@@ -144,6 +183,33 @@ namespace NewtsBargain.Tests
             Chat.Clear();
             World.Use(player, newt);
             Assert.True(World.SaidAny(NewtVoice.PurifyHint), World.Log);
+        }
+
+        [Fact]
+        public void OnceLoopedSmallTalkHintsTheBuriedStoneThenTellsLoreOrTheLoopsLines()
+        {
+            World.NewRun(6);
+            var player = World.AddPlayer();
+            foreach (var heresy in new[] { RoR2Content.Items.LunarPrimaryReplacement, RoR2Content.Items.LunarSecondaryReplacement,
+                                           RoR2Content.Items.LunarUtilityReplacement, RoR2Content.Items.LunarSpecialReplacement })
+                World.Inv(player).GiveItemPermanent(heresy, 1);
+            World.Begin();
+            var newt = World.SpawnNewt();
+            World.Use(player, newt);   // the intro
+
+            Chat.Clear();
+            World.Use(player, newt);   // a heretic gets the stone hint without a roll, once a run
+            Assert.True(World.SaidAny(NewtVoice.RockHintLines), World.Log);
+
+            Chat.Clear();
+            UnityEngine.Random.InitState(1);   // seed 1: the lore roll passes
+            World.Use(player, newt);
+            Assert.True(World.SaidAny(NewtVoice.Lore.Select(l => l.line).ToArray()), World.Log);
+
+            Chat.Clear();
+            UnityEngine.Random.InitState(0);   // seed 0: the lore roll fails
+            World.Use(player, newt);
+            Assert.True(World.SaidAny(NewtVoice.CharacterLoop["CommandoBody"][0]), World.Log);
         }
     }
 }

@@ -1,9 +1,9 @@
 /*
- * Jobs 2-5, the trades with Newt, played through the barter menu: the Elegy for a Pearl (its drop,
- * line and achievement; the menu's opening remark once per visit, issue 7), Refine, Purify (its
- * stomp and the lightning on clients, issue 6) and the other mod's stone trade. Then the rules they
- * rest on (issue 8): the deal order with no picker and the per-visit limits, the purify price by
- * tier, and the three network messages read back in the order they were written.
+ * Jobs 2-5, the trades with Newt, played through the barter menu: the Elegy for a Pearl or an
+ * Irradiant Pearl (its drop, line and the achievement the game installed at sign-in; the menu's
+ * opening remark once per visit, issue 7), Refine, Purify (its stomp and the lightning on clients,
+ * issue 6) and the other mod's stone trade with its prompt. Then the rules they rest on (issue 8):
+ * the deal order with no picker and the per-visit limits, and the purify price by tier.
  */
 using System;
 using System.Linq;
@@ -13,7 +13,6 @@ using NewtsBargain;
 using RoR2;
 using RoR2.UI;
 using UnityEngine;
-using UnityEngine.Networking;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -41,55 +40,46 @@ namespace NewtsBargain.Tests
             var (player, newt) = World.Bazaar();
             var inv = World.Inv(player);
             inv.GiveItemPermanent(RoR2Content.Items.Pearl, 4);
-            // A profile that has not earned it yet, whatever other tests traded before.
+            // The run's first player is the local user's, whose achievement the game installed at sign-in.
             var local = LocalUserManager.GetFirstLocalUser();
-            var oldProfile = local.userProfile;
-            local.userProfile = new UserProfile();
-            var achievement = new NewtsBargainAchievement
-            {
-                achievementDef = AchievementManager.GetAchievementDef("EvrotorNewtsBargain"),
-                localUser = local, userProfile = local.userProfile,
-            };
-            achievement.OnInstall();
-            try
-            {
-                Assert.Null(World.Menu(player, newt));             // the intro, which is also the visit's talk
-                var panel = World.Menu(player, newt);
-                Assert.NotNull(panel);
-                Assert.True(Available(panel, World.Elegy));
-                Assert.Equal(1, Said(NewtVoice.MenuOpen));
 
-                Pick(panel, World.Elegy);
-                Assert.Equal(3, inv.GetItemCountPermanent(RoR2Content.Items.Pearl));
-                Time.Advance(1f);
-                Assert.Empty(World.Dropped());
-                Time.Advance(0.5f);
-                Assert.Equal(new[] { World.Elegy }, World.Dropped());
-                Time.Advance(1f);
-                Assert.True(World.SaidAny(NewtVoice.PearlLines));
-                Assert.True(local.userProfile.HasAchievement("EvrotorNewtsBargain"));
-                Assert.True(local.userProfile.HasUnlockable(UnlockableCatalog.GetUnlockableDef("Items.Evrotor.ElegyOfExtinction")));
+            Assert.Null(World.Menu(player, newt));             // the intro, which is also the visit's talk
+            var panel = World.Menu(player, newt);
+            Assert.NotNull(panel);
+            Assert.True(Available(panel, World.Elegy));
+            Assert.Equal(1, Said(NewtVoice.MenuOpen));
 
-                // Same visit: the menu opens for the refine, the Elegy is spent and nothing is remarked.
-                Chat.Clear();
-                panel = World.Menu(player, newt);
-                Assert.False(Available(panel, World.Elegy));
-                Assert.Equal(0, Said(NewtVoice.MenuOpen));
-                Close(panel);
+            Pick(panel, World.Elegy);
+            Assert.Equal(3, inv.GetItemCountPermanent(RoR2Content.Items.Pearl));
+            Time.Advance(1f);
+            Assert.Empty(World.Dropped());
+            Time.Advance(0.5f);
+            Assert.Equal(new[] { World.Elegy }, World.Dropped());
+            Time.Advance(1f);
+            Assert.True(World.SaidAny(NewtVoice.PearlLines));
+            Assert.True(local.userProfile.HasAchievement("EvrotorNewtsBargain"));
+            Assert.True(local.userProfile.HasUnlockable(UnlockableCatalog.GetUnlockableDef("Items.Evrotor.ElegyOfExtinction")));
 
-                // The next visit: the first talk, then the menu with its remark and the Elegy again.
-                Chat.Clear();
-                World.Begin();
-                Assert.Null(World.Menu(player, newt));
-                panel = World.Menu(player, newt);
-                Assert.Equal(1, Said(NewtVoice.MenuOpen));
-                Assert.True(Available(panel, World.Elegy));
-            }
-            finally
-            {
-                achievement.OnUninstall();
-                local.userProfile = oldProfile;
-            }
+            // Same visit: the menu opens for the refine, the Elegy is spent and nothing is remarked.
+            Chat.Clear();
+            panel = World.Menu(player, newt);
+            Assert.False(Available(panel, World.Elegy));
+            Assert.Equal(0, Said(NewtVoice.MenuOpen));
+            Close(panel);
+
+            // The next visit, with an Irradiant Pearl alone: the first talk, then the menu with its remark and the Elegy again.
+            inv.RemoveItemPermanent(RoR2Content.Items.Pearl, 3);
+            inv.GiveItemPermanent(RoR2Content.Items.ShinyPearl, 1);
+            Chat.Clear();
+            World.Begin();
+            Assert.Null(World.Menu(player, newt));
+            panel = World.Menu(player, newt);
+            Assert.Equal(1, Said(NewtVoice.MenuOpen));
+            Assert.True(Available(panel, World.Elegy));
+            Pick(panel, World.Elegy);
+            Time.Advance(1.5f);
+            Assert.Equal(0, inv.GetItemCountPermanent(RoR2Content.Items.ShinyPearl));
+            Assert.Equal(new[] { World.Elegy, World.Elegy }, World.Dropped());
         }
 
         [Fact]
@@ -149,8 +139,11 @@ namespace NewtsBargain.Tests
             trader.available = true;
             inv.GiveItemPermanent(I("TradableRock"), 2);
 
+            string Prompt() => trader.GetContextString(player.GetComponent<Interactor>());
+            Assert.Equal("Talk to Newt", Prompt());
             Assert.Null(World.Menu(player, newt));                 // the intro comes first, nothing traded
             Assert.Equal(2, N(inv, "TradableRock"));
+            Assert.Equal("Barter", Prompt());
             Pick(World.Menu(player, newt), P("LunarFlower"));
             Time.Advance(1.5f);
             Assert.Equal((0, 0), (N(inv, "TradableRock"), N(inv, "LunarFlower")));
@@ -231,39 +224,6 @@ namespace NewtsBargain.Tests
                 Assert.Equal((0, 2, 0, 0u), (N(inv, item), N(inv, back), N(inv, scrap), user.lunarCoins));
                 inv.RemoveItemPermanent(I(back), 2);
             }
-        }
-
-        [Fact]
-        public void MessagesAreReadInTheOrderTheyAreWritten()
-        {
-            var (player, newt) = World.Bazaar();
-            var inv = World.Inv(player);
-            T RoundTrip<T>(R2API.Networking.Interfaces.INetMessage sent) where T : R2API.Networking.Interfaces.INetMessage, new()
-            {
-                var writer = new NetworkWriter();
-                sent.Serialize(writer);
-                var got = new T();
-                got.Deserialize(new NetworkReader(writer.ToArray()));
-                return got;
-            }
-
-            RoundTrip<NewtFxMessage>(new NewtFxMessage(newt.GetComponent<NetworkIdentity>().netId, 4)).OnReceived();
-            Assert.NotNull(newt.GetComponent<StompLightning>());
-
-            var user = Trade.UserOf(inv);
-            RoundTrip<NewtChatMessage>(new NewtChatMessage(user.netId, "kept line", true)).OnReceived();
-            Time.Advance(13f);
-            Assert.Contains("kept line", World.Log);
-
-            var state = RoundTrip<NewtTalkState>(new NewtTalkState(Trade.Key(inv), false, true, false));
-            try
-            {
-                NetworkServer.active = false;
-                Assert.True(Talk.NeedsIntro(inv));           // a client's default for a new player
-                state.OnReceived();
-                Assert.Equal((false, true, false), (Talk.NeedsIntro(inv), Talk.CanChat(inv), Talk.FirstOfVisit(inv)));
-            }
-            finally { NetworkServer.active = true; }
         }
     }
 }

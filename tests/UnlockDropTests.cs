@@ -1,7 +1,7 @@
 /*
  * Job 14, the Elegy's unlock: registered through a content pack, its how-to and unlocked texts in the
- * logbook, the equipment, its pickup and the achievement's icon tied to it (the achievement's grant is
- * in TradeTests), and the logbook guard for an unlockable without texts.
+ * logbook, the equipment, its pickup and the achievement's icon tied to it, the achievement's own name
+ * and description (its grant is in TradeTests), and the logbook guard for an unlockable without texts.
  * Job 15, the Elegy kept out of drops under each "Where Elegy drops" value: the run's drop lists and
  * the lunar pods' swap (on stages only). Job 17, the other mod's robot skin change no longer throws.
  */
@@ -41,7 +41,10 @@ namespace NewtsBargain.Tests
             var equipment = EquipmentCatalog.GetEquipmentDef(EquipmentCatalog.FindEquipmentIndex("LunarPortalOnUse"));
             Assert.Same(unlock, equipment.unlockableDef);
             Assert.Same(unlock, PickupCatalog.GetPickupDef(World.Elegy).unlockableDef);
-            Assert.Same(equipment.pickupIconSprite, AchievementManager.GetAchievementDef("EvrotorNewtsBargain").achievedIcon);
+            var achievement = AchievementManager.GetAchievementDef("EvrotorNewtsBargain");
+            Assert.Same(equipment.pickupIconSprite, achievement.achievedIcon);
+            Assert.Equal("Newt's Bargain", Language.GetString(achievement.nameToken));
+            Assert.Equal("Trade a Pearl or an Irradiant Pearl to the Keeper of the Bazaar.", Language.GetString(achievement.descriptionToken));
 
             var profile = new UserProfile();
             AsProfile(profile, () =>

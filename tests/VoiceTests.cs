@@ -1,6 +1,6 @@
 /*
- * Job 8, Newt's voice: he speaks his tongue until someone present can translate, then English in a
- * colour with the translators credited in broadcasts; void words are marked and waver, pearls are
+ * Job 8, Newt's voice: he speaks his tongue until someone present can translate (a character, the
+ * four heresies, the lens), then English in a colour with the translators credited in broadcasts; void words are marked and waver, pearls are
  * yellow; one player's lines fade after 12 s unless kept; the chatter setting keeps only essential and
  * targeted lines. Job 10: other mods' Newt lines never reach the chat, his own do.
  */
@@ -49,6 +49,16 @@ namespace NewtsBargain.Tests
         {
             Arrive("CrocoBody");
             Assert.True(GreetedIn(l => "<color=#AFC8FF><i>«" + l.English + "»</i></color> <size=80%><color=#9A9AA3>[Acrid]</color>"), World.Log);
+
+            // Any body holding the four heresies counts as the Heretic.
+            var heretic = Arrive("CommandoBody", RoR2Content.Items.LunarPrimaryReplacement);
+            foreach (var heresy in new[] { RoR2Content.Items.LunarSecondaryReplacement, RoR2Content.Items.LunarUtilityReplacement,
+                                           RoR2Content.Items.LunarSpecialReplacement })
+                World.Inv(heretic).GiveItemPermanent(heresy, 1);
+            Chat.Clear();
+            World.Begin();
+            Time.Advance(3f);
+            Assert.True(GreetedIn(l => "<color=#AFC8FF><i>«" + l.English + "»</i></color> <size=80%><color=#9A9AA3>[Heretic]</color>"), World.Log);
 
             // A character takes the credit from the lens.
             Arrive("CrocoBody", DLC1Content.Items.CritGlassesVoid);
