@@ -16,7 +16,7 @@ namespace BepInEx.Configuration
         private bool loading;   // no saving while the file's values are being taken in
 
         public string ConfigFilePath { get; }
-        public bool SaveOnConfigSet { get; set; } = true;
+        public bool SaveOnConfigSet { get; } = true;
         // "Section/Key = value" lines the file holds that nothing has bound (yet).
         protected Dictionary<ConfigDefinition, string> OrphanedEntries { get; } = new Dictionary<ConfigDefinition, string>();
 
@@ -34,7 +34,7 @@ namespace BepInEx.Configuration
             if (!TomlConverter.CanConvert(typeof(T))) throw new ArgumentException("Type " + typeof(T) + " can't be stored in a config file");
             if (entries.TryGetValue(definition, out ConfigEntryBase existing))
                 return existing as ConfigEntry<T> ?? throw new InvalidOperationException("'" + definition + "' is already bound with type " + existing.SettingType);
-            var entry = new ConfigEntry<T>(this, definition, defaultValue, new ConfigDescription(description));
+            var entry = new ConfigEntry<T>(this, defaultValue, new ConfigDescription(description));
             entries[definition] = entry;
             if (OrphanedEntries.TryGetValue(definition, out string saved))
             {
@@ -141,16 +141,14 @@ namespace BepInEx.Configuration
     public abstract class ConfigEntryBase
     {
         public ConfigFile ConfigFile { get; }
-        public ConfigDefinition Definition { get; }
         public ConfigDescription Description { get; }
         public Type SettingType { get; }
         public object DefaultValue { get; }
         public abstract object BoxedValue { get; set; }
 
-        protected ConfigEntryBase(ConfigFile file, ConfigDefinition definition, Type type, object defaultValue, ConfigDescription description)
+        protected ConfigEntryBase(ConfigFile file, Type type, object defaultValue, ConfigDescription description)
         {
             ConfigFile = file;
-            Definition = definition;
             SettingType = type;
             DefaultValue = defaultValue;
             Description = description ?? new ConfigDescription("");
@@ -180,8 +178,8 @@ namespace BepInEx.Configuration
     {
         private T value;
 
-        internal ConfigEntry(ConfigFile file, ConfigDefinition definition, T defaultValue, ConfigDescription description)
-            : base(file, definition, typeof(T), defaultValue, description) => value = defaultValue;
+        internal ConfigEntry(ConfigFile file, T defaultValue, ConfigDescription description)
+            : base(file, typeof(T), defaultValue, description) => value = defaultValue;
 
         public T Value
         {
@@ -197,10 +195,10 @@ namespace BepInEx.Configuration
         public override object BoxedValue { get => Value; set => Value = (T)value; }
     }
 
-    // The text form of a value in the file: enums by name, bools as true/false, numbers in the invariant culture.
+    // The text form of a value in the file: enums by name, bools as true/false.
     internal static class TomlConverter
     {
-        internal static bool CanConvert(Type t) => t.IsEnum || t == typeof(string) || t == typeof(bool) || t == typeof(int) || t == typeof(float);
+        internal static bool CanConvert(Type t) => t.IsEnum || t == typeof(bool);
 
         internal static string Write(object value, Type t)
         {
@@ -212,22 +210,7 @@ namespace BepInEx.Configuration
         internal static object Read(string text, Type t)
         {
             if (t.IsEnum) return Enum.Parse(t, text, true);
-            if (t == typeof(bool)) return bool.Parse(text);
-            if (t == typeof(int)) return int.Parse(text, NumberStyles.Integer, CultureInfo.InvariantCulture);
-            if (t == typeof(float)) return float.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture);
-            return Unescape(text);
-        }
-
-        static string Unescape(string s)
-        {
-            var sb = new StringBuilder();
-            for (int i = 0; i < s.Length; i++)
-            {
-                if (s[i] != '\\' || i + 1 == s.Length) { sb.Append(s[i]); continue; }
-                char c = s[++i];
-                sb.Append(c == 'n' ? '\n' : c == 'r' ? '\r' : c == 't' ? '\t' : c);
-            }
-            return sb.ToString();
+            return bool.Parse(text);
         }
     }
 }

@@ -96,7 +96,6 @@ namespace EntityStates.LockedMage
         public static float duration = 1f;
         public Interactor opener;
 
-        public UnlockingMage() { }
         public UnlockingMage(Interactor opener) => this.opener = opener;
 
         public override void OnEnter()

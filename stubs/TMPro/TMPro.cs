@@ -47,7 +47,6 @@ namespace TMPro
         public TMP_CharacterInfo[] characterInfo = Array.Empty<TMP_CharacterInfo>();
         public TMP_MeshInfo[] meshInfo = { new TMP_MeshInfo { vertices = Array.Empty<Vector3>(), colors32 = Array.Empty<Color32>() } };
         public TMP_LinkInfo[] linkInfo = Array.Empty<TMP_LinkInfo>();
-        public TMP_TextInfo() { }
         public TMP_TextInfo(TMP_Text textComponent) { this.textComponent = textComponent; }
     }
 
@@ -196,7 +195,6 @@ namespace TMPro
     {
         TMP_Text m_TextComponent;
         string m_Text = "";
-        int m_Caret;
         public TMP_Text textComponent { get => m_TextComponent; set => m_TextComponent = value; }
         // Setting the text shows it on the text component.
         public string text
@@ -205,10 +203,9 @@ namespace TMPro
             set
             {
                 m_Text = value ?? "";
-                m_Caret = Math.Min(m_Caret, m_Text.Length);
                 if (m_TextComponent != null) m_TextComponent.text = m_Text;
             }
         }
-        public int caretPosition { get => m_Caret; set => m_Caret = Math.Max(0, Math.Min(value, m_Text.Length)); }
+        public int caretPosition { set { } }
     }
 }

@@ -14,9 +14,8 @@ namespace UnityEngine
         public static float time => (float)now;
         public static float unscaledTime => (float)unscaledNow;
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeScale { get; set; } = 1f;
+        public static float fixedDeltaTime { get; } = 0.02f;
+        public static float timeScale { get; } = 1f;
         public static int frameCount { get; internal set; }
         // Stand-in only: runs frames of fixedDeltaTime (the last one shorter) until seconds have passed;
         // Advance(0) runs one frame with zero delta.
@@ -226,7 +225,6 @@ namespace UnityEngine
             try
             {
                 Time.frameCount++;
-                Time.unscaledDeltaTime = dt;
                 Time.deltaTime = dt * Time.timeScale;
                 Time.unscaledNow += dt;
                 Time.now += Time.deltaTime;

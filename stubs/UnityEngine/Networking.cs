@@ -17,7 +17,6 @@ namespace UnityEngine.Networking
         public bool IsEmpty() => m_Value == 0;
         public static bool operator ==(NetworkInstanceId a, NetworkInstanceId b) => a.m_Value == b.m_Value;
         public static bool operator !=(NetworkInstanceId a, NetworkInstanceId b) => a.m_Value != b.m_Value;
-        public override string ToString() => m_Value.ToString();
     }
 
     public static class NetworkServer

@@ -61,7 +61,6 @@ namespace UnityEngine
         internal Transform m_Transform;
         static GameObject holder;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Type.EmptyTypes) { }
         public GameObject(string name, params Type[] components)
         {

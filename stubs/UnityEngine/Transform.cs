@@ -1,12 +1,11 @@
 /* Stand-in for the Unity engine (UnityEngine): Transform (hierarchy with Find by "a/b/c" paths, sibling order,
    world position/rotation, local and world scale) and RectTransform (anchors, pivot, size, anchored position, rect). */
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal static readonly List<Transform> roots = new List<Transform>();
         [NonSerialized] internal Transform m_Parent;
@@ -27,7 +26,7 @@ namespace UnityEngine
             set => m_LocalRotation = m_Parent != null ? Quaternion.Inverse(m_Parent.rotation) * value : value;
         }
         public Vector3 lossyScale => m_Parent != null ? Vector3.Scale(m_Parent.lossyScale, m_LocalScale) : m_LocalScale;
-        public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
+        public Vector3 forward => rotation * Vector3.forward;
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p)
         {
@@ -36,12 +35,7 @@ namespace UnityEngine
         }
 
         // The prefab holder is hidden: a prefab's root reports no parent.
-        public Transform parent
-        {
-            get => GameObject.IsHolder(m_Parent) ? null : m_Parent;
-            set => SetParent(value, true);
-        }
-        public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
+        public Transform parent => GameObject.IsHolder(m_Parent) ? null : m_Parent;
         public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
 
         public Transform Find(string path)
@@ -112,12 +106,12 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f), m_AnchorMax = new Vector2(0.5f, 0.5f), m_Pivot = new Vector2(0.5f, 0.5f);
-        Vector2 m_SizeDelta = new Vector2(100f, 100f), m_AnchoredPosition;
-        public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
-        public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
-        public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
-        public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
-        public Vector2 anchoredPosition { get => m_AnchoredPosition; set => m_AnchoredPosition = value; }
+        Vector2 m_SizeDelta = new Vector2(100f, 100f);
+        public Vector2 anchorMin { set => m_AnchorMin = value; }
+        public Vector2 anchorMax { set => m_AnchorMax = value; }
+        public Vector2 pivot { set => m_Pivot = value; }
+        public Vector2 sizeDelta { set => m_SizeDelta = value; }
+        public Vector2 anchoredPosition { set { } }
         // Anchored part (anchor spread × parent size) plus sizeDelta, placed around the pivot.
         public Rect rect
         {

@@ -29,8 +29,7 @@ namespace RoR2
 
     public class AchievementDef
     {
-        public string identifier, unlockableRewardIdentifier, prerequisiteAchievementIdentifier, nameToken, descriptionToken;
-        public uint lunarCoinReward;
+        public string identifier, unlockableRewardIdentifier;
         public Type type;
         public Sprite achievedIcon;
 
@@ -58,12 +57,9 @@ namespace RoR2
                     if (type == null || !typeof(BaseAchievement).IsAssignableFrom(type)) continue;
                     var attr = type.GetCustomAttribute<RegisterAchievementAttribute>();
                     if (attr == null || GetAchievementDef(attr.identifier) != null) continue;
-                    string token = "ACHIEVEMENT_" + attr.identifier.ToUpperInvariant();
                     defs.Add(new AchievementDef
                     {
-                        identifier = attr.identifier, unlockableRewardIdentifier = attr.unlockableRewardIdentifier,
-                        prerequisiteAchievementIdentifier = attr.prerequisiteAchievementIdentifier, lunarCoinReward = attr.lunarCoinReward,
-                        type = type, nameToken = token + "_NAME", descriptionToken = token + "_DESCRIPTION",
+                        identifier = attr.identifier, unlockableRewardIdentifier = attr.unlockableRewardIdentifier, type = type,
                     });
                 }
             }

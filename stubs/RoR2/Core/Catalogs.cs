@@ -66,7 +66,7 @@ namespace RoR2
         public ItemIndex itemIndex = ItemIndex.None;
         public EquipmentIndex equipmentIndex = EquipmentIndex.None;
         public Sprite iconSprite;
-        public Color baseColor, darkColor;
+        public Color darkColor;
         public bool isLunar;
         public UnlockableDef unlockableDef;
     }
@@ -82,7 +82,6 @@ namespace RoR2
         public override int GetHashCode() => value;
         public static bool operator ==(PickupIndex a, PickupIndex b) => a.value == b.value;
         public static bool operator !=(PickupIndex a, PickupIndex b) => a.value != b.value;
-        public override string ToString() => PickupCatalog.GetPickupDef(this)?.internalName ?? "PickupIndex(" + value + ")";
     }
 
     public struct UniquePickup
@@ -152,7 +151,6 @@ namespace RoR2
         static void Add(PickupDef def, Color color)
         {
             def.pickupIndex = new PickupIndex(defs.Count);
-            def.baseColor = color;
             def.darkColor = new Color(color.r * 0.6f, color.g * 0.6f, color.b * 0.6f, color.a);
             defs.Add(def);
         }
@@ -216,10 +214,7 @@ namespace RoR2
 
 namespace RoR2.ExpansionManagement
 {
-    public class ExpansionDef : ScriptableObject
-    {
-        public string nameToken;
-    }
+    public class ExpansionDef : ScriptableObject { }
 
     public static class ExpansionCatalog
     {

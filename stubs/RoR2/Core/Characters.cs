@@ -68,7 +68,6 @@ public class Inventory : MonoBehaviour
 public class CharacterMaster : MonoBehaviour
 {
     public GameObject bodyPrefab;
-    public uint money;
     public bool isBoss;
     GameObject bodyInstanceObject;
 
@@ -200,7 +199,6 @@ public class CharacterBody : MonoBehaviour
     public static readonly ReadOnlyCollection<CharacterBody> readOnlyInstancesList = instancesList.AsReadOnly();
 
     public BodyIndex bodyIndex = BodyIndex.None;
-    public string baseNameToken;
     public float baseMaxHealth = 100f, baseMaxShield;
     public GameObject masterObject;
 
@@ -343,7 +341,6 @@ public static class GlobalEventManager
         if (victimNetworkUser.masterController) victimNetworkUser.masterController.finalMessageTokenServer = token;
         Chat.SendBroadcastChat(new Chat.PlayerDeathChatMessage
         {
-            subjectAsNetworkUser = victimNetworkUser,
             baseToken = token,
             paramTokens = new[] { victimNetworkUser.userName },
         });

@@ -33,7 +33,6 @@ public abstract class GameContentPack : IContentPackProvider
     protected ExpansionDef Expansion(string name)
     {
         var def = Asset<ExpansionDef>(name);
-        def.nameToken = "EXPANSION_" + name + "_NAME";
         pack.expansionDefs.Add(new[] { def });
         return def;
     }
@@ -126,8 +125,7 @@ public class RoR2Content : GameContentPack
             "PLAYER_DEATH_QUOTE_0|{0} has died.", "PLAYER_DEATH_QUOTE_1|{0} was turned to dust.", "PLAYER_DEATH_QUOTE_2|{0} met their end.",
             "UNLOCK_VIA_ACHIEVEMENT_FORMAT|Complete the \"{0}\" challenge to unlock.\n{1}", "UNLOCKED_FORMAT|Unlocked by \"{0}\": {1}",
             "UNIDENTIFIED|???", "ARTIFACT_COMMAND_CUBE_PICKER_HEADER|Choose an item",
-            "ARTIFACT_COMMAND_CUBE_INTERACTION_PROMPT|Open Command Essence", "EXPANSION_DLC1_NAME|Survivors of the Void",
-            "EXPANSION_DLC2_NAME|Seekers of the Storm", "EXPANSION_DLC3_NAME|Alloyed Collective", "EXPANSION_DLC4_NAME|Expansion 4" })
+            "ARTIFACT_COMMAND_CUBE_INTERACTION_PROMPT|Open Command Essence" })
             English(row.Split('|')[0], row.Split('|')[1]);
         Expansion("DLC2"); Expansion("DLC3"); Expansion("DLC4");
         Items(null, "Syringe|Tier1|Soldier's Syringe", "Bear|Tier1|Tougher Times", "CritGlasses|Tier1|Lens-Maker's Glasses",
@@ -145,14 +143,14 @@ public class RoR2Content : GameContentPack
             "moon2|Stage|0|Commencement|", "bazaar|Intermission|0|Bazaar Between Time|", "goldshores|Intermission|0|Gilded Coast|",
             "arena|Intermission|0|Void Fields|", "lemuriantemple|Stage|3|Reformed Altar|DLC2", "habitat|Stage|5|Treeborn Colony|DLC2",
             "habitatfall|Stage|5|Golden Dieback|DLC2", "meridian|Stage|0|Prime Meridian|DLC2");
-        // name|address folder|English|health
+        // name|address folder|health
         foreach (var row in new[] {
-            "CommandoBody|Base/Commando|Commando|110", "HuntressBody|Base/Huntress|Huntress|90", "MageBody|Base/Mage|Artificer|110",
-            "EngiBody|Base/Engi|Engineer|130", "CrocoBody|Base/Croco|Acrid|160", "HereticBody|Base/Heretic|Heretic|440",
-            "VoidSurvivorBody|DLC1/VoidSurvivor|Void Fiend|130", "FalseSonBody|DLC2/FalseSon|False Son|180", "ChefBody|DLC2/Chef|CHEF|130" })
+            "CommandoBody|Base/Commando|110", "HuntressBody|Base/Huntress|90", "MageBody|Base/Mage|110",
+            "EngiBody|Base/Engi|130", "CrocoBody|Base/Croco|160", "HereticBody|Base/Heretic|440",
+            "VoidSurvivorBody|DLC1/VoidSurvivor|130", "FalseSonBody|DLC2/FalseSon|180", "ChefBody|DLC2/Chef|130" })
         {
             var f = row.Split('|');
-            pack.bodyPrefabs.Add(new[] { PlayerBody(f[0], f[1], f[2], float.Parse(f[3])) });
+            pack.bodyPrefabs.Add(new[] { PlayerBody(f[0], f[1], float.Parse(f[2])) });
         }
         pack.bodyPrefabs.Add(new[] { ShopkeeperBody() });
         Addressables.Register("RoR2/Base/Core/PlayerMaster.prefab", Prefab("PlayerMaster", typeof(NetworkIdentity), typeof(Inventory),
@@ -176,13 +174,11 @@ public class RoR2Content : GameContentPack
     }
 
     // A body: CharacterBody, HealthComponent, NetworkIdentity and a model "ModelBase/<model>" with a main hurtbox.
-    static GameObject Body(string name, string englishName, float health, string modelName, out Transform model)
+    static GameObject Body(string name, float health, string modelName, out Transform model)
     {
         var go = Prefab(name, typeof(NetworkIdentity), typeof(CharacterBody), typeof(HealthComponent));
         var body = go.GetComponent<CharacterBody>();
-        body.baseNameToken = name.Substring(0, name.Length - 4).ToUpperInvariant() + "_BODY_NAME";
         body.baseMaxHealth = go.GetComponent<HealthComponent>().health = health;
-        English(body.baseNameToken, englishName);
         model = Child(Child(go.transform, "ModelBase"), modelName);
         go.AddComponent<ModelLocator>().modelTransform = model;
         var group = model.gameObject.AddComponent<HurtBoxGroup>();
@@ -199,9 +195,9 @@ public class RoR2Content : GameContentPack
         return box;
     }
 
-    static GameObject PlayerBody(string name, string folder, string englishName, float health)
+    static GameObject PlayerBody(string name, string folder, float health)
     {
-        var go = Body(name, englishName, health, "mdl" + name.Substring(0, name.Length - 4), out var model);
+        var go = Body(name, health, "mdl" + name.Substring(0, name.Length - 4), out var model);
         go.AddComponent<Interactor>();
         go.AddComponent<InputBankTest>();
         go.AddComponent<EquipmentSlot>();
@@ -215,7 +211,7 @@ public class RoR2Content : GameContentPack
     // Newt: a state machine "Body", an animated model with a "Body" layer, his mesh, and a weak point on his head.
     static GameObject ShopkeeperBody()
     {
-        var go = Body("ShopkeeperBody", "Newt", 10000f, "mdlNewtShopkeeper", out var model);
+        var go = Body("ShopkeeperBody", 10000f, "mdlNewtShopkeeper", out var model);
         go.AddComponent<EntityStateMachine>().customName = "Body";
         model.gameObject.AddComponent<Animator>().AddLayer("Body");
         Child(model, "NewtMesh").gameObject.AddComponent<MeshRenderer>();

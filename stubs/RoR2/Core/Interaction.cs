@@ -1,5 +1,5 @@
 /* Stand-in for the game (RoR2): interaction (Interactor, IInteractable, Interactability, EntityLocator, Highlight),
- * purchases (PurchaseInteraction paid in money, lunar coins or items) and chests (ChestBehavior). */
+ * purchases (PurchaseInteraction paid in lunar coins or items) and chests (ChestBehavior). */
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -12,7 +12,6 @@ public enum Interactability { Disabled, ConditionsNotMet, Available }
 
 public interface IInteractable
 {
-    string GetContextString(Interactor activator);
     Interactability GetInteractability(Interactor activator);
     void OnInteractionBegin(Interactor activator);
 }
@@ -48,7 +47,7 @@ public class Interactor : MonoBehaviour
     }
 }
 
-public enum CostTypeIndex { None, Money, LunarCoin, WhiteItem, GreenItem, RedItem }
+public enum CostTypeIndex { None, LunarCoin, WhiteItem, GreenItem, RedItem }
 
 public class PurchaseEvent : UnityEvent<Interactor> { }
 
@@ -83,8 +82,6 @@ public class PurchaseInteraction : MonoBehaviour, IInteractable
         return list;
     }
 
-    public string GetContextString(Interactor activator) => Language.GetString(contextToken);
-
     public Interactability GetInteractability(Interactor activator)
         => !available ? Interactability.Disabled : CanBeAffordedByInteractor(activator) ? Interactability.Available : Interactability.ConditionsNotMet;
 
@@ -97,7 +94,6 @@ public class PurchaseInteraction : MonoBehaviour, IInteractable
         return costType switch
         {
             CostTypeIndex.None => true,
-            CostTypeIndex.Money => master.money >= cost,
             CostTypeIndex.LunarCoin => user && user.lunarCoins >= cost,
             _ => master.inventory && tier.HasValue && Payable(master.inventory, tier.Value).Count >= cost,
         };
@@ -109,8 +105,7 @@ public class PurchaseInteraction : MonoBehaviour, IInteractable
         if (!NetworkServer.active || !available || !CanBeAffordedByInteractor(activator)) return;
         var master = MasterOf(activator);
         var tier = TierOf(costType);
-        if (costType == CostTypeIndex.Money) master.money -= (uint)cost;
-        else if (costType == CostTypeIndex.LunarCoin) master.playerCharacterMasterController.networkUser.DeductLunarCoins((uint)cost);
+        if (costType == CostTypeIndex.LunarCoin) master.playerCharacterMasterController.networkUser.DeductLunarCoins((uint)cost);
         else if (tier.HasValue)
         {
             var items = Payable(master.inventory, tier.Value);

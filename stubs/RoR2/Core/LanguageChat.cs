@@ -51,7 +51,6 @@ public static class Chat
     // "{0} has died." style line about the player who died.
     public class PlayerDeathChatMessage : ChatMessageBase
     {
-        public NetworkUser subjectAsNetworkUser;
         public string baseToken;
         public string[] paramTokens;
         public override string ConstructChatString() => Language.GetStringFormatted(baseToken, paramTokens);

@@ -266,7 +266,6 @@ public class BasicPickupDropTable : PickupDropTable
 public class PickupDropletController : MonoBehaviour
 {
     public UniquePickup pickupState;
-    public Vector3 velocity;
 
     public static void CreatePickupDroplet(UniquePickup pickup, Vector3 position, Vector3 velocity, bool isTemporary)
     {
@@ -274,7 +273,6 @@ public class PickupDropletController : MonoBehaviour
         go.transform.position = position;
         var droplet = go.AddComponent<PickupDropletController>();
         droplet.pickupState = pickup;
-        droplet.velocity = velocity;
         go.AddComponent<NetworkIdentity>();
         NetworkServer.Spawn(go);
     }
@@ -298,29 +296,12 @@ public static class EffectManager
     }
 }
 
-// The pop-ups a player's master queues, such as "item A became item B".
+// The pop-ups a player's master queues, such as "item A became item B"; the stand-in shows none.
 public class CharacterMasterNotificationQueue : MonoBehaviour
 {
     public enum TransformationType { Default, ContagiousVoid, CloverVoid }
 
-    public class NotificationInfo
-    {
-        public object data, previousData;
-        public TransformationType transformationType;
-    }
+    public static void SendTransformNotification(CharacterMaster characterMaster, ItemIndex oldIndex, ItemIndex newIndex, TransformationType transformationType) { }
 
-    public readonly List<NotificationInfo> notifications = new();
-
-    public static void SendTransformNotification(CharacterMaster characterMaster, ItemIndex oldIndex, ItemIndex newIndex, TransformationType transformationType)
-        => Push(characterMaster, ItemCatalog.GetItemDef(newIndex), ItemCatalog.GetItemDef(oldIndex), transformationType);
-
-    public static void SendTransformNotification(CharacterMaster characterMaster, EquipmentIndex oldIndex, EquipmentIndex newIndex, TransformationType transformationType)
-        => Push(characterMaster, EquipmentCatalog.GetEquipmentDef(newIndex), EquipmentCatalog.GetEquipmentDef(oldIndex), transformationType);
-
-    static void Push(CharacterMaster master, object data, object previousData, TransformationType type)
-    {
-        if (!master) return;
-        var queue = master.GetComponent<CharacterMasterNotificationQueue>() ?? master.gameObject.AddComponent<CharacterMasterNotificationQueue>();
-        queue.notifications.Add(new NotificationInfo { data = data, previousData = previousData, transformationType = type });
-    }
+    public static void SendTransformNotification(CharacterMaster characterMaster, EquipmentIndex oldIndex, EquipmentIndex newIndex, TransformationType transformationType) { }
 }

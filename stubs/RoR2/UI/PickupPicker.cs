@@ -13,7 +13,7 @@ using UnityEngine.UI;
 namespace RoR2
 {
     // A world object that opens a picker panel for whoever uses it; the server applies the choice.
-    public class PickupPickerController : NetworkBehaviour, IInteractable
+    public class PickupPickerController : NetworkBehaviour
     {
         public struct Option
         {
@@ -44,11 +44,6 @@ namespace RoR2
             options = newOptions != null ? (Option[])newOptions.Clone() : Array.Empty<Option>();
             if (panel) panel.SetPickupOptions(options);
         }
-
-        public string GetContextString(Interactor activator) => Language.GetString(contextString);
-
-        public Interactability GetInteractability(Interactor activator)
-            => available && !(Prompt && Prompt.inUse) ? Interactability.Available : Interactability.Disabled;
 
         public void OnInteractionBegin(Interactor activator)
         {
@@ -111,7 +106,6 @@ namespace RoR2
     public class NetworkUIPromptController : NetworkBehaviour
     {
         public CharacterMaster currentParticipantMaster { get; private set; }
-        public bool inUse => currentParticipantMaster;
 
         public void SetParticipantMaster(CharacterMaster master) => currentParticipantMaster = master;
         public void ClearParticipant() => currentParticipantMaster = null;
@@ -172,9 +166,8 @@ namespace RoR2.UI
 
         private PickupPickerController.Option[] pickupOptions = Array.Empty<PickupPickerController.Option>();
         private UIElementAllocator<MPButton> buttonAllocator;
-        // With inspection on, a click first shows the pickup's details (the tooltip is off) and a second click picks it.
+        // With inspection on, the buttons' tooltips are off.
         private bool _inspectFeatureIsEnabled = true;
-        private int inspectedIndex = -1;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetPickupOptions(PickupPickerController.Option[] options)
@@ -182,14 +175,7 @@ namespace RoR2.UI
             pickupOptions = options ?? Array.Empty<PickupPickerController.Option>();
             buttonAllocator ??= new UIElementAllocator<MPButton>(buttonContainer ? buttonContainer : transform, buttonPrefab);
             buttonAllocator.AllocateElements(pickupOptions.Length);
-            for (int i = 0; i < pickupOptions.Length; i++)
-            {
-                int index = i;
-                MPButton button = buttonAllocator.elements[i];
-                button.onClick.RemoveAllListeners();
-                button.onClick.AddListener(() => OnButtonClicked(index));
-                UpdateButtonUI(i);
-            }
+            for (int i = 0; i < pickupOptions.Length; i++) UpdateButtonUI(i);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -226,12 +212,6 @@ namespace RoR2.UI
             if (item) return item.descriptionToken;
             EquipmentDef equipment = EquipmentCatalog.GetEquipmentDef(def.equipmentIndex);
             return equipment ? equipment.descriptionToken : "";
-        }
-
-        private void OnButtonClicked(int index)
-        {
-            if (_inspectFeatureIsEnabled && inspectedIndex != index) { inspectedIndex = index; return; }
-            if (pickerController) pickerController.SubmitChoice(index);
         }
     }
 }
