@@ -29,7 +29,7 @@ namespace RoR2
 
     public class AchievementDef
     {
-        public string identifier, unlockableRewardIdentifier;
+        public string identifier, unlockableRewardIdentifier, nameToken, descriptionToken;
         public Type type;
         public Sprite achievedIcon;
 
@@ -57,9 +57,11 @@ namespace RoR2
                     if (type == null || !typeof(BaseAchievement).IsAssignableFrom(type)) continue;
                     var attr = type.GetCustomAttribute<RegisterAchievementAttribute>();
                     if (attr == null || GetAchievementDef(attr.identifier) != null) continue;
+                    string token = "ACHIEVEMENT_" + attr.identifier.ToUpperInvariant();
                     defs.Add(new AchievementDef
                     {
                         identifier = attr.identifier, unlockableRewardIdentifier = attr.unlockableRewardIdentifier, type = type,
+                        nameToken = token + "_NAME", descriptionToken = token + "_DESCRIPTION",
                     });
                 }
             }

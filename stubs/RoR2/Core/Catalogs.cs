@@ -19,7 +19,6 @@ namespace RoR2
         public string nameToken, descriptionToken;
         public bool hidden;
         public Sprite pickupIconSprite;
-        public UnlockableDef unlockableDef;
         public ExpansionManagement.ExpansionDef requiredExpansion;
 
         public struct Pair { public ItemDef itemDef1, itemDef2; }
@@ -29,7 +28,7 @@ namespace RoR2
     {
         public EquipmentIndex equipmentIndex = EquipmentIndex.None;
         public string nameToken, descriptionToken;
-        public bool isLunar, isBoss, canDrop = true;
+        public bool isLunar, canDrop = true;
         public float cooldown = 45f;
         public Sprite pickupIconSprite;
         public UnlockableDef unlockableDef;
@@ -161,7 +160,7 @@ namespace RoR2
                 Add(new PickupDef
                 {
                     internalName = "ItemIndex." + item.name, nameToken = item.nameToken, itemIndex = item.itemIndex,
-                    iconSprite = item.pickupIconSprite, isLunar = item.tier == ItemTier.Lunar, unlockableDef = item.unlockableDef,
+                    iconSprite = item.pickupIconSprite, isLunar = item.tier == ItemTier.Lunar,
                 }, TierColor(item.tier));
             foreach (var eq in EquipmentCatalog.equipmentDefs)
                 Add(new PickupDef

@@ -80,7 +80,7 @@ public class Run : MonoBehaviour
         nextStageRng = new Xoroshiro128Plus(runRNG.nextUlong);
         treasureRng = new Xoroshiro128Plus(runRNG.nextUlong);
         foreach (var item in ItemCatalog.allItemDefs)
-            if (IsAvailable(item.requiredExpansion, item.unlockableDef)) availableItems.Add(item.itemIndex);
+            if (IsAvailable(item.requiredExpansion, null)) availableItems.Add(item.itemIndex);
         foreach (var eq in EquipmentCatalog.equipmentDefs)
             if (IsAvailable(eq.requiredExpansion, eq.unlockableDef)) availableEquipment.Add(eq.equipmentIndex);
         BuildDropTable();
@@ -134,7 +134,7 @@ public class Run : MonoBehaviour
             if (!eq.canDrop || !IsEquipmentAvailable(eq.equipmentIndex)) continue;
             var pickup = PickupCatalog.FindPickupIndex(eq.equipmentIndex);
             if (eq.isLunar) { availableLunarEquipmentDropList.Add(pickup); availableLunarCombinedDropList.Add(pickup); }
-            else if (!eq.isBoss) availableEquipmentDropList.Add(pickup);
+            else availableEquipmentDropList.Add(pickup);
         }
     }
 
