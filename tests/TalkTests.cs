@@ -137,6 +137,7 @@ namespace NewtsBargain.Tests
             {
                 var (player, newt) = World.Bazaar();
                 var inv = World.Inv(player);
+                (bool, bool, bool) State() => (Talk.NeedsIntro(inv), Talk.CanChat(inv), Talk.FirstOfVisit(inv));
                 inv.GiveItemPermanent(RoR2Content.Items.Pearl, 1);
                 World.Use(player, newt);   // the intro, on the server
                 NetworkServer.active = false;
@@ -148,10 +149,10 @@ namespace NewtsBargain.Tests
                 // The next visit: the first talk is due again on the server and on the client.
                 NetworkServer.active = true;
                 World.Begin();
-                var server = (Talk.NeedsIntro(inv), Talk.CanChat(inv), Talk.FirstOfVisit(inv));
+                var server = State();
                 Assert.Equal((false, true, true), server);
                 Arrive();
-                Assert.Equal(server, (Talk.NeedsIntro(inv), Talk.CanChat(inv), Talk.FirstOfVisit(inv)));
+                Assert.Equal(server, State());
                 Assert.Equal("Talk to Newt", Prompt(player, newt));
             }
             finally
@@ -190,9 +191,7 @@ namespace NewtsBargain.Tests
         {
             World.NewRun(6);
             var player = World.AddPlayer();
-            foreach (var heresy in new[] { RoR2Content.Items.LunarPrimaryReplacement, RoR2Content.Items.LunarSecondaryReplacement,
-                                           RoR2Content.Items.LunarUtilityReplacement, RoR2Content.Items.LunarSpecialReplacement })
-                World.Inv(player).GiveItemPermanent(heresy, 1);
+            World.GiveHeresies(player);
             World.Begin();
             var newt = World.SpawnNewt();
             World.Use(player, newt);   // the intro

@@ -51,10 +51,7 @@ namespace NewtsBargain.Tests
             Assert.True(GreetedIn(l => "<color=#AFC8FF><i>«" + l.English + "»</i></color> <size=80%><color=#9A9AA3>[Acrid]</color>"), World.Log);
 
             // Any body holding the four heresies counts as the Heretic.
-            var heretic = Arrive("CommandoBody", RoR2Content.Items.LunarPrimaryReplacement);
-            foreach (var heresy in new[] { RoR2Content.Items.LunarSecondaryReplacement, RoR2Content.Items.LunarUtilityReplacement,
-                                           RoR2Content.Items.LunarSpecialReplacement })
-                World.Inv(heretic).GiveItemPermanent(heresy, 1);
+            World.GiveHeresies(Arrive("CommandoBody"));
             Chat.Clear();
             World.Begin();
             Time.Advance(3f);

@@ -121,6 +121,14 @@ namespace NewtsBargain.Tests
         }
 
         internal static Inventory Inv(CharacterBody player) => player.master.inventory;
+
+        /// <summary>Gives the player the four heresies, which make any body count as the Heretic.</summary>
+        internal static void GiveHeresies(CharacterBody player)
+        {
+            foreach (var heresy in new[] { RoR2Content.Items.LunarPrimaryReplacement, RoR2Content.Items.LunarSecondaryReplacement,
+                                           RoR2Content.Items.LunarUtilityReplacement, RoR2Content.Items.LunarSpecialReplacement })
+                Inv(player).GiveItemPermanent(heresy, 1);
+        }
         internal static string Log => string.Join("\n", Chat.readOnlyLog);
 
         /// <summary>Whether the chat holds one of the lines, in his tongue or in English, without the markup Send adds;

@@ -58,7 +58,7 @@ public abstract class GameContentPack : IContentPackProvider
         return corruptions;
     }
 
-    // name|English|lunar, boss or nodrop
+    // name|English|lunar or nodrop
     protected void Equipment(ExpansionDef expansion, params string[] rows)
     {
         foreach (var row in rows)
