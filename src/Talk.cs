@@ -104,7 +104,7 @@ namespace NewtsBargain
     {
         /// <summary>
         /// Bodies and masters of players killed by their own lens roll, until their death message
-        /// has gone out.
+        /// has gone out; a holder who survives the turned hit is taken out at once.
         /// </summary>
         internal static readonly HashSet<GameObject> reflected = new HashSet<GameObject>();
         /// <summary>
@@ -136,6 +136,8 @@ namespace NewtsBargain
                     position = attacker.corePosition,
                     damageType = DamageType.VoidDeath,
                 });
+                // A hit the holder survives sends no death message, so nothing else would clear them.
+                if (attacker.healthComponent.alive) { reflected.Remove(attacker.gameObject); if (attacker.master) reflected.Remove(attacker.master.gameObject); }
                 NewtVoice.Say(NewtVoice.Solo ? NewtVoice.VoidLostSolo : NewtVoice.VoidLost, 1f);
             }
             catch (Exception e) { Plugin.Log.LogError(e); }
