@@ -17,7 +17,7 @@ internal static class ElegyLists
     internal static void Strip(Run run)
     {
         if (!run || !Plugin.OnlyFromNewt.Value) return;
-        var equip = EquipmentCatalog.FindEquipmentIndex("LunarPortalOnUse");
+        var equip = EquipmentCatalog.FindEquipmentIndex(Plugin.ElegyName);
         if (equip == EquipmentIndex.None || (Plugin.Everywhere.Value && run.IsEquipmentAvailable(equip))) return;
         var pickup = PickupCatalog.FindPickupIndex(equip);
         foreach (var f in typeof(Run).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))

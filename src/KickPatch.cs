@@ -40,7 +40,7 @@ internal static class LunarPodPatch
             var scene = RoR2.SceneCatalog.GetSceneDefForCurrentScene();
             if (!scene || scene.cachedName == "bazaar") return;
             var run = Run.instance;
-            var equip = RoR2.EquipmentCatalog.FindEquipmentIndex("LunarPortalOnUse");
+            var equip = RoR2.EquipmentCatalog.FindEquipmentIndex(Plugin.ElegyName);
             if (!run || equip == RoR2.EquipmentIndex.None || !run.IsEquipmentAvailable(equip)) return;
             int pool = run.availableLunarCombinedDropList != null ? run.availableLunarCombinedDropList.Count : 0;
             // The swap chance is 1/(pool+1). With 9 lunar options, the roll must fall below 0.1.

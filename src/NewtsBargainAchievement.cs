@@ -13,7 +13,7 @@ using UnityEngine.Networking;
 
 namespace NewtsBargain
 {
-    [RegisterAchievement("EvrotorNewtsBargain", "Items.Evrotor.ElegyOfExtinction", null, 5)]
+    [RegisterAchievement(Unlock.AchievementId, Unlock.UnlockName, null, 5)]
     public class NewtsBargainAchievement : BaseAchievement
     {
         /// <summary>

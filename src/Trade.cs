@@ -486,7 +486,7 @@ namespace NewtsBargain
         internal static void ElegyTrade(GameObject newt, Inventory inv)
         {
             // When the equipment is missing, nothing is taken and the deal is not counted.
-            var elegy = EquipmentCatalog.FindEquipmentIndex("LunarPortalOnUse");
+            var elegy = EquipmentCatalog.FindEquipmentIndex(Plugin.ElegyName);
             if (elegy == EquipmentIndex.None) { Plugin.Log.LogWarning("Elegy of Extinction not found."); return; }
             // The lunar item is taken before anything else; if none qualifies the trade stops
             // before counting or charging pearls.

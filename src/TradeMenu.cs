@@ -45,9 +45,9 @@ namespace NewtsBargain
         private static readonly Color Blue = new Color32(0xAF, 0xC8, 0xFF, 0xFF);
         // A deeper blue for the panel's dark images.
         private static readonly Color DeepBlue = new Color32(0x4C, 0x70, 0xB0, 0xFF);
-        private const string Y = "#FFEB04";
-        private const string L = "#C9DAFF";
-        private const string P = "#ED7FCD";
+        private const string PearlYellow = "#FFEB04";
+        private const string PaleBlue = "#C9DAFF";
+        private const string VoidPurple = "#ED7FCD";
 
         /// <summary>
         /// Must run before the game finishes loading, because the picker prefab is built in the
@@ -268,8 +268,8 @@ namespace NewtsBargain
         /// Any count other than 1, including 0, gets the plural form, for example 3 Pearls but 1
         /// Pearl.
         /// </summary>
-        private static string Pearls(int n) => "<color=#FFEB04>" + n + (n != 1 ? " Pearls" : " Pearl") + "</color>";
-        private static string Irradiants(int n) => "<color=#FFEB04>" + n + (n != 1 ? " Irradiant Pearls" : " Irradiant Pearl") + "</color>";
+        private static string Pearls(int n) => "<color=" + PearlYellow + ">" + n + (n != 1 ? " Pearls" : " Pearl") + "</color>";
+        private static string Irradiants(int n) => "<color=" + PearlYellow + ">" + n + (n != 1 ? " Irradiant Pearls" : " Irradiant Pearl") + "</color>";
 
         private static string Scrap(ItemIndex scrap)
         {
@@ -280,13 +280,13 @@ namespace NewtsBargain
             {
                 ItemTier.Tier2 => "#77FF17",
                 ItemTier.Tier3 => "#E7543A",
-                ItemTier.Boss => Y,
+                ItemTier.Boss => PearlYellow,
                 _ => "#FFFFFF",
             };
             return "<color=" + color + ">1 " + (scrap == ItemIndex.None ? "Scrap" : ItemName(scrap)) + "</color>";
         }
 
-        private static string Coins(uint n) => "<color=#C9DAFF>" + n + (n != 1 ? " Lunar Coins" : " Lunar Coin") + "</color>";
+        private static string Coins(uint n) => "<color=" + PaleBlue + ">" + n + (n != 1 ? " Lunar Coins" : " Lunar Coin") + "</color>";
         /// <summary>
         /// Appends how often a trade can be made per visit, for example once for 1 and 2 times for
         /// 2.
@@ -308,10 +308,10 @@ namespace NewtsBargain
             PickupDef p = PickupCatalog.GetPickupDef(pickup);
             if (p == null) return null;
             const string arrow = " <color=#8FA3C7>→</color> ";
-            EquipmentIndex elegy = EquipmentCatalog.FindEquipmentIndex("LunarPortalOnUse");
+            EquipmentIndex elegy = EquipmentCatalog.FindEquipmentIndex(Plugin.ElegyName);
             if (p.equipmentIndex != EquipmentIndex.None && p.equipmentIndex == elegy)
             {
-                string gets = "<color=#C9DAFF>" + Language.GetString(p.nameToken) + "</color>";
+                string gets = "<color=" + PaleBlue + ">" + Language.GetString(p.nameToken) + "</color>";
                 string lunar = Plugin.ElegyNeedsLunar.Value ? " + <color=#5CA7FF>a random lunar item</color>" : "";
                 // The elegy line lists both the pearl price and the irradiant price, each with the
                 // optional lunar item; the per-visit count is never shown below 1, so a setting of
@@ -327,10 +327,10 @@ namespace NewtsBargain
             if (p.itemIndex == ItemCatalog.FindItemIndex("LunarFlower"))
             {
                 ItemIndex stone = ItemCatalog.FindItemIndex("TradableRock");
-                string gives = "<color=#C9DAFF>" + (stone == ItemIndex.None ? "the stone" : ItemName(stone)) + "</color>";
+                string gives = "<color=" + PaleBlue + ">" + (stone == ItemIndex.None ? "the stone" : ItemName(stone)) + "</color>";
                 // While the promise is still undiscovered by the local user, its name is shown as
                 // question marks.
-                string wants = "<color=#C9DAFF>"
+                string wants = "<color=" + PaleBlue + ">"
                     + ((IsSecret(pickup)) ? "???" : Language.GetString(p.nameToken)) + "</color>";
                 return gives + arrow + wants + Often(1);
             }
@@ -340,9 +340,9 @@ namespace NewtsBargain
                 // scrap and coin price.
                 List<ItemIndex> back = Trade.Counterparts(p.itemIndex);
                 string gives = string.Join(" or ", back.ConvertAll(ItemName).ToArray());
-                return "<color=#ED7FCD>" + ItemName(p.itemIndex) + "</color>"
+                return "<color=" + VoidPurple + ">" + ItemName(p.itemIndex) + "</color>"
                     + " + " + Scrap(Trade.ScrapFor(p.itemIndex)) + " + " + Coins(Trade.CoinsFor(p.itemIndex))
-                    + arrow + "<color=#C9DAFF>" + gives + "</color>"
+                    + arrow + "<color=" + PaleBlue + ">" + gives + "</color>"
                     + "\n<size=85%>The whole stack turns back.</size>" + Often(1);
             }
             return null;
@@ -461,7 +461,7 @@ namespace NewtsBargain
             }
             if (Trade.ElegyOffered())
             {
-                EquipmentIndex eq = EquipmentCatalog.FindEquipmentIndex("LunarPortalOnUse");
+                EquipmentIndex eq = EquipmentCatalog.FindEquipmentIndex(Plugin.ElegyName);
                 if (eq != EquipmentIndex.None)
                     Add(PickupCatalog.FindPickupIndex(eq), Trade.ElegyAvailable(inv), new Choice { kind = Kind.Elegy });
             }

@@ -82,7 +82,7 @@ internal static class Unlock
             Def.getUnlockedString = () => Language.GetStringFormatted("UNLOCKED_FORMAT",
                 Language.GetString(NameToken), Language.GetString(DescToken));
 
-            var idx = EquipmentCatalog.FindEquipmentIndex("LunarPortalOnUse");
+            var idx = EquipmentCatalog.FindEquipmentIndex(Plugin.ElegyName);
             // When the equipment is not in the catalog, nothing is linked, but the unlock strings
             // are still set.
             if (idx != EquipmentIndex.None)
