@@ -87,20 +87,17 @@ namespace NewtsBargain {
                                              + new Vector2(Mathf.Sin(t * 41f + 1f), Mathf.Cos(t * 37f + 2f)) * (size * 0.03f);
                 }
 
-                // Same textInfo as the forced update above, so the vertices are still at rest
-                // before nudging.
-                TMPro.TMP_TextInfo shake = text.textInfo;
-                float now = Time.unscaledTime;
+                // The forced update above left the vertices at rest, so the nudges start from there.
                 bool moved = false;
-                for (int i = 0; i < shake.characterCount; i++) {
-                    TMPro.TMP_CharacterInfo c = shake.characterInfo[i];
+                for (int i = 0; i < info.characterCount; i++) {
+                    TMPro.TMP_CharacterInfo c = info.characterInfo[i];
                     if (!c.isVisible) {
                         continue;
                     }
-                    Vector3[] verts = shake.meshInfo[c.materialReferenceIndex].vertices;
+                    Vector3[] verts = info.meshInfo[c.materialReferenceIndex].vertices;
                     // Phase depends on the glyph index, so letters move independently; amplitude
                     // is 3.5% of point size, e.g. 0.7 units at 20 points.
-                    Vector3 nudge = new Vector3(Mathf.Sin(now * 37f + i * 1.7f), Mathf.Cos(now * 41f + i * 2.3f), 0f)
+                    Vector3 nudge = new Vector3(Mathf.Sin(t * 37f + i * 1.7f), Mathf.Cos(t * 41f + i * 2.3f), 0f)
                                     * (c.pointSize * 0.035f);
                     // A glyph is a quad of four vertices starting at vertexIndex; moving all four
                     // shifts it without distorting it.

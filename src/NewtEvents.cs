@@ -41,8 +41,8 @@ internal static class NewtEvents
             // either is absent, no handler is attached, and any exception is logged rather than
             // thrown out of Init.
             var unlocking = HarmonyLib.AccessTools.TypeByName("EntityStates.LockedMage.UnlockingMage");
-            var ev = unlocking?.GetEvent("onOpened", (System.Reflection.BindingFlags)(
-                System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic));
+            var ev = unlocking?.GetEvent("onOpened",
+                System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
             if (ev != null)
             {
                 // The event is static, so the target is null. The line is voiced only when the

@@ -68,7 +68,7 @@ internal static class RockHint
 
     private static bool IsHeretic(Inventory inv)
     {
-        var master = ((UnityEngine.Component)inv).GetComponent<CharacterMaster>();
+        var master = inv.GetComponent<CharacterMaster>();
         var body = master ? master.GetBody() : null;
         var name = body ? BodyCatalog.GetBodyName(body.bodyIndex) ?? "" : "";
         // True when the body name contains Heretic, ignoring case, or when

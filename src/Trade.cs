@@ -302,9 +302,9 @@ namespace NewtsBargain
         internal static uint CoinsFor(ItemIndex v)
         {
             var def = ItemCatalog.GetItemDef(v);
-            if (!def) return (uint)0;
+            if (!def) return 0;
             // A VoidTier3 item, for example, costs 5 coins, the same as a void boss item.
-            return def.tier == ItemTier.VoidTier1 || def.tier == ItemTier.VoidTier2 ? (uint)3 : (uint)5;
+            return def.tier == ItemTier.VoidTier1 || def.tier == ItemTier.VoidTier2 ? 3u : 5u;
         }
         /// <summary>
         /// Only player-controlled masters have a network user; for others this is null and
@@ -316,7 +316,7 @@ namespace NewtsBargain
             var pcmc = master ? master.playerCharacterMasterController : null;
             return pcmc ? pcmc.networkUser : null;
         }
-        internal static uint CoinCount(Inventory inv) { var u = UserOf(inv); return u ? u.lunarCoins : (uint)0; }
+        internal static uint CoinCount(Inventory inv) { var u = UserOf(inv); return u ? u.lunarCoins : 0; }
 
         /// <summary>The first void item, in acquisition order, that the player has the scrap and the
         /// coins to reprocess.</summary>
