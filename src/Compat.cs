@@ -69,10 +69,10 @@ namespace NewtsBargain {
                 Vector2 textCenter = text.rectTransform.rect.center;
                 // With no visible letters the vertical centre falls back to the text bounds'
                 // centre.
-                float ocr = visible > 0 ? mean / visible : text.textBounds.center.y;
+                float letterMiddle = visible > 0 ? mean / visible : text.textBounds.center.y;
                 // Expressed relative to the rect's centre, so the icons' anchored positions are
                 // offsets from that centre.
-                Vector2 center = new Vector2(text.textBounds.center.x, ocr) - textCenter;
+                Vector2 center = new Vector2(text.textBounds.center.x, letterMiddle) - textCenter;
                 float reach = text.textBounds.extents.x + size * 0.75f;
                 if (left) {
                     left.sizeDelta        = new Vector2(size, size);

@@ -71,11 +71,11 @@ namespace NewtsBargain {
                 // Checks run in order: a positive decay value gives the temporary line, then a
                 // lunar pickup, then one found in the run's hex tier drop list, and anything else
                 // gets the void line.
-                Line[] line = __0.decayValue > 0 ? NewtVoice.ConstructorTemp : def is { isLunar: true }
+                Line[] lines = __0.decayValue > 0 ? NewtVoice.ConstructorTemp : def is { isLunar: true }
                                           ? NewtVoice.ConstructorLunar : run && run.availableHexTierDropList != null && run.availableHexTierDropList.Contains(__0.pickupIndex) ? NewtVoice.ConstructorHex : NewtVoice.ConstructorVoid;
                 // The void line is spoken even on a use chosen to stay quiet.
-                if (line == NewtVoice.ConstructorVoid || speakThisUse) {
-                    NewtVoice.Say(line, 1f);
+                if (lines == NewtVoice.ConstructorVoid || speakThisUse) {
+                    NewtVoice.Say(lines, 1f);
                 }
             } catch (Exception e) {
                 Plugin.Log.LogError(e);

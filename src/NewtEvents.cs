@@ -240,8 +240,8 @@ internal static class TricornPatch
             setResult.Invoke(slot, new[] { result });
         }
         else body.inventory.SetEquipmentIndex(consumed);
-        var inv = HarmonyLib.AccessTools.Method(typeof(EquipmentSlot), "InvalidateCurrentTarget");
-        if (inv != null) inv.Invoke(slot, null);
+        var invalidate = HarmonyLib.AccessTools.Method(typeof(EquipmentSlot), "InvalidateCurrentTarget");
+        if (invalidate != null) invalidate.Invoke(slot, null);
     }
 }
 

@@ -722,31 +722,31 @@ namespace NewtsBargain
                 // controllers or masters are skipped.
                 if (pc && pc.master)
                 {
-                    // The inventory may be missing. Each use below rechecks i instead of returning
+                    // The inventory may be missing. Each use below rechecks inv instead of returning
                     // early, so the body-name checks still run without one.
-                    Inventory i = pc.master.inventory;
+                    Inventory inv = pc.master.inventory;
                     // Any nonzero permanent count of the void lens is enough. It counts whatever
                     // body the holder plays.
-                    if (i && i.GetItemCountPermanent(DLC1Content.Items.CritGlassesVoid) > 0)
+                    if (inv && inv.GetItemCountPermanent(DLC1Content.Items.CritGlassesVoid) > 0)
                     {
                         anyVoid = true;
                     }
                     // xmit is tested first so a null ItemDef never reaches GetItemCountPermanent.
-                    if (xmit && i && i.GetItemCountPermanent(xmit) > 0)
+                    if (xmit && inv && inv.GetItemCountPermanent(xmit) > 0)
                     {
                         anyXmit = true;
                     }
                     // GetBody gives no body when the player has none spawned, for example while
                     // dead.
-                    CharacterBody bd = pc.master.GetBody();
+                    CharacterBody body = pc.master.GetBody();
                     // A missing body and a null catalog name both become "", which matches none of
                     // the name checks below. Only the inventory route into anyHeretic remains for
                     // such a player.
-                    string bodyName = bd ? (BodyCatalog.GetBodyName(bd.bodyIndex) ?? "") : "";
+                    string bodyName = body ? (BodyCatalog.GetBodyName(body.bodyIndex) ?? "") : "";
                     // Two routes to the Heretic flag: a body name containing "Heretic" in any
                     // case, or an inventory holding all four heresies on any body. A Commando
                     // carrying the full set counts as Heretic here.
-                    if (bodyName.IndexOf("Heretic", StringComparison.OrdinalIgnoreCase) >= 0 || HasAllHeresies(i))
+                    if (bodyName.IndexOf("Heretic", StringComparison.OrdinalIgnoreCase) >= 0 || HasAllHeresies(inv))
                     {
                         anyHeretic = true;
                     }

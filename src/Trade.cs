@@ -492,9 +492,9 @@ namespace NewtsBargain
             // before counting or charging pearls.
             if (Plugin.ElegyNeedsLunar.Value)
             {
-                var tier3 = LunarToTake(inv, true);
-                if (tier3 == ItemIndex.None) return;
-                inv.RemoveItemPermanent(tier3, 1);
+                var lunar = LunarToTake(inv, true);
+                if (lunar == ItemIndex.None) return;
+                inv.RemoveItemPermanent(lunar, 1);
             }
             // Counted before payment, so the visit limit is reached even if a later step throws.
             Count(inv, Deal.Elegy);

@@ -362,8 +362,8 @@ namespace NewtsBargain
                 : Traverse.Create(allocator).Field("elements").GetValue() as IList;
             if (options == null || buttons == null || index < 0 || index >= options.Length
                 || index >= buttons.Count) return;
-            var go = buttons[index] as Component;
-            if (!go) return;
+            var button = buttons[index] as Component;
+            if (!button) return;
             PickupIndex pickup = options[index].pickup.pickupIndex;
             PickupDef def = PickupCatalog.GetPickupDef(pickup);
             string recipe = Recipe(pickup);
@@ -373,11 +373,11 @@ namespace NewtsBargain
             // leaving the button frame alone.
             if (hidden)
             {
-                foreach (Image img in go.GetComponentsInChildren<Image>(true))
+                foreach (Image img in button.GetComponentsInChildren<Image>(true))
                     if (img && img.sprite == def.iconSprite) img.color = Color.black;
             }
             // The tooltip provider may sit on the button itself or on a child.
-            var tip = go.GetComponent<TooltipProvider>() ?? go.GetComponentInChildren<TooltipProvider>(true);
+            var tip = button.GetComponent<TooltipProvider>() ?? button.GetComponentInChildren<TooltipProvider>(true);
             if (tip)
             {
                 var content = new TooltipContent
@@ -392,7 +392,7 @@ namespace NewtsBargain
                 tip.SetContent(content);
                 // The keeper is reused when the button already has one, and is given both the
                 // provider and the content.
-                var keep = go.GetComponent<BarterTooltipKeeper>() ?? go.gameObject.AddComponent<BarterTooltipKeeper>();
+                var keep = button.GetComponent<BarterTooltipKeeper>() ?? button.gameObject.AddComponent<BarterTooltipKeeper>();
                 keep.tip = tip;
                 keep.content = content;
             }
