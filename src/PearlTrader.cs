@@ -23,7 +23,7 @@ namespace NewtsBargain
             // While an intro or first talk of the visit is due, the prompt reads Talk to Newt even
             // if the player could trade.
             if (Talk.NeedsIntro(inv) || Talk.FirstOfVisit(inv)) return "Talk to Newt";
-            return Trade.HasPearl(inv) || Trade.RockAvailable(Trade.ErOn(gameObject), inv) ? "Barter" : "Talk to Newt";
+            return Trade.HasDeal(inv) || Trade.RockAvailable(Trade.ErOn(gameObject), inv) ? "Barter" : "Talk to Newt";
         }
 
         /// <summary>
@@ -31,7 +31,7 @@ namespace NewtsBargain
         /// open and no chat is available.
         /// </summary>
         public Interactability GetInteractability(Interactor activator)
-            => !Talk.NeedsIntro(Trade.Inv(activator)) && !Trade.HasPearl(Trade.Inv(activator))
+            => !Talk.NeedsIntro(Trade.Inv(activator)) && !Trade.HasDeal(Trade.Inv(activator))
                && !Trade.RockAvailable(Trade.ErOn(gameObject), Trade.Inv(activator))
                && !Talk.CanChat(Trade.Inv(activator))
                 ? Interactability.Disabled : Interactability.Available;
@@ -47,7 +47,7 @@ namespace NewtsBargain
             if (Talk.NeedsIntro(inv)) { Talk.Intro(activator, inv); return; }
             if (Talk.FirstOfVisit(inv)) { Talk.Chat(inv); return; }
             Component trader = Trade.ErOn(gameObject);
-            if (Trade.HasPearl(inv) || Trade.RockAvailable(trader, inv))
+            if (Trade.HasDeal(inv) || Trade.RockAvailable(trader, inv))
                 TradeMenu.Open(gameObject, inv, trader, activator);
             else if (Talk.CanChat(inv)) Talk.Chat(inv);
         }

@@ -36,9 +36,9 @@ namespace NewtsBargain {
         internal static ConfigEntry<bool> AlwaysTranslate;
         internal static ConfigEntry<bool> Chatter;
 
-        internal static int Cost => 1;
-        internal static int RefineCostValue => 3;
-        internal static int IrradiantCostValue => 1;
+        internal static int PearlCost => 1;
+        internal static int RefineCost => 3;
+        internal static int IrradiantCost => 1;
 
         // Features that are always on.
         internal static readonly On PearlTrade = Fixed.Yes;

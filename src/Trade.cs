@@ -334,31 +334,31 @@ namespace NewtsBargain
         }
 
         /// <summary>
-        /// Returns the first deal in priority order that the player can take now, and HasPearl,
-        /// ContextFor, PearlTrade and the patched trader all decide through it.
+        /// Returns the first deal in priority order that the player can take now, and HasDeal,
+        /// ContextFor, RunNextDeal and the patched trader all decide through it.
         /// </summary>
         internal static Deal NextDeal(Inventory inv)
         {
             if (!inv) return Deal.None;
             // The per-visit limit is at least 1 even if the setting is 0 or negative. Either
-            // currency can pay: with Cost 3, 2 Pearls and 1 Irradiant Pearl at an irradiant cost
-            // of 1, the Elegy trade is still on offer.
+            // currency can pay: with PearlCost 3, 2 Pearls and 1 Irradiant Pearl at an
+            // IrradiantCost of 1, the Elegy trade is still on offer.
             if (Plugin.PearlTrade.Value && Used(inv, Deal.Elegy) < Math.Max(1, Plugin.TradesPerVisit.Value)
-                && (Pearls(inv) >= Plugin.Cost || Irradiants(inv) >= Plugin.IrradiantCostValue)
+                && (Pearls(inv) >= Plugin.PearlCost || Irradiants(inv) >= Plugin.IrradiantCost)
                 && (!Plugin.ElegyNeedsLunar.Value || LunarToTake(inv, false) != ItemIndex.None))
                 return Deal.Elegy;
             // Purify and Refine are each limited to one use per visit, whatever TradesPerVisit
             // says.
             if (Plugin.Purify.Value && Used(inv, Deal.Purify) < 1 && VoidToPurify(inv) != ItemIndex.None)
                 return Deal.Purify;
-            if (Plugin.Refine.Value && Used(inv, Deal.Refine) < 1 && Pearls(inv) >= Plugin.RefineCostValue)
+            if (Plugin.Refine.Value && Used(inv, Deal.Refine) < 1 && Pearls(inv) >= Plugin.RefineCost)
                 return Deal.Refine;
             return Deal.None;
         }
         /// <summary>
-        /// True whenever any of the three deals applies, not only a pearl trade.
+        /// True whenever any of the three deals applies, whether or not it is paid in pearls.
         /// </summary>
-        internal static bool HasPearl(Inventory inv) { return NextDeal(inv) != Deal.None; }
+        internal static bool HasDeal(Inventory inv) { return NextDeal(inv) != Deal.None; }
 
         /// <summary>
         /// Repeats NextDeal's Elegy test so a menu can show Elegy on its own, even when NextDeal
@@ -367,7 +367,7 @@ namespace NewtsBargain
         internal static bool ElegyAvailable(Inventory inv)
         {
             return inv && Plugin.PearlTrade.Value && Used(inv, Deal.Elegy) < Math.Max(1, Plugin.TradesPerVisit.Value)
-                && (Pearls(inv) >= Plugin.Cost || Irradiants(inv) >= Plugin.IrradiantCostValue)
+                && (Pearls(inv) >= Plugin.PearlCost || Irradiants(inv) >= Plugin.IrradiantCost)
                 && (!Plugin.ElegyNeedsLunar.Value || LunarToTake(inv, false) != ItemIndex.None);
         }
         internal static bool ElegyOffered() { return Plugin.PearlTrade.Value; }
@@ -383,16 +383,16 @@ namespace NewtsBargain
         {
             // Shows the pearl price when pearls suffice and also when irradiants fall short, so a
             // player who can afford neither sees the pearl price.
-            var pearl = Pearls(inv) >= Plugin.Cost || Irradiants(inv) < Plugin.IrradiantCostValue
-                ? (Plugin.Cost != 1 ? Plugin.Cost + " Pearls" : "1 Pearl")
-                : (Plugin.IrradiantCostValue != 1 ? Plugin.IrradiantCostValue + " Irradiant Pearls" : "1 Irradiant Pearl");
+            var pearl = Pearls(inv) >= Plugin.PearlCost || Irradiants(inv) < Plugin.IrradiantCost
+                ? (Plugin.PearlCost != 1 ? Plugin.PearlCost + " Pearls" : "1 Pearl")
+                : (Plugin.IrradiantCost != 1 ? Plugin.IrradiantCost + " Irradiant Pearls" : "1 Irradiant Pearl");
             return Plugin.ElegyNeedsLunar.Value ? pearl + " + a lunar item" : pearl;
         }
         /// <summary>
         /// Refine pays in normal Pearls only, never Irradiant Pearls.
         /// </summary>
         internal static bool RefineAvailable(Inventory inv)
-        { return inv && Plugin.Refine.Value && Used(inv, Deal.Refine) < 1 && Pearls(inv) >= Plugin.RefineCostValue; }
+        { return inv && Plugin.Refine.Value && Used(inv, Deal.Refine) < 1 && Pearls(inv) >= Plugin.RefineCost; }
         internal static bool RefineDone(Inventory inv) { return Used(inv, Deal.Refine) >= 1; }
         /// <summary>
         /// Uses HasVoidItem rather than VoidToPurify, so purification is offered even when no void
@@ -452,11 +452,11 @@ namespace NewtsBargain
                 case Deal.Elegy:
                     // Only reached for Elegy, so if pearls fall short the Irradiant Pearls must
                     // cover the price.
-                    var cost = Pearls(inv) >= Plugin.Cost ? Plugin.Cost != 1 ? Plugin.Cost + " Pearls" : "a Pearl"
-                        : (Plugin.IrradiantCostValue != 1 ? Plugin.IrradiantCostValue + " Irradiant Pearls" : "an Irradiant Pearl");
+                    var cost = Pearls(inv) >= Plugin.PearlCost ? Plugin.PearlCost != 1 ? Plugin.PearlCost + " Pearls" : "a Pearl"
+                        : (Plugin.IrradiantCost != 1 ? Plugin.IrradiantCost + " Irradiant Pearls" : "an Irradiant Pearl");
                     return Plugin.ElegyNeedsLunar.Value ? "Offer a lunar item and " + cost : "Offer " + cost;
                 case Deal.Purify: return "Purify a void item";
-                case Deal.Refine: return "Offer " + Plugin.RefineCostValue + " Pearls";
+                case Deal.Refine: return "Offer " + Plugin.RefineCost + " Pearls";
             }
             return "";
         }
@@ -464,7 +464,7 @@ namespace NewtsBargain
         /// <summary>
         /// Runs whichever deal NextDeal picks, so one interaction performs at most one trade.
         /// </summary>
-        internal static void PearlTrade(GameObject newt, Inventory inv)
+        internal static void RunNextDeal(GameObject newt, Inventory inv)
         {
             switch (NextDeal(inv))
             {
@@ -500,8 +500,8 @@ namespace NewtsBargain
             Count(inv, Deal.Elegy);
             // Normal Pearls are spent when enough are held; otherwise the Irradiant Pearl price is
             // charged.
-            if (Pearls(inv) >= Plugin.Cost) inv.RemoveItemPermanent(RoR2Content.Items.Pearl, Plugin.Cost);
-            else inv.RemoveItemPermanent(RoR2Content.Items.ShinyPearl, Plugin.IrradiantCostValue);
+            if (Pearls(inv) >= Plugin.PearlCost) inv.RemoveItemPermanent(RoR2Content.Items.Pearl, Plugin.PearlCost);
+            else inv.RemoveItemPermanent(RoR2Content.Items.ShinyPearl, Plugin.IrradiantCost);
             Give(newt, PickupCatalog.FindPickupIndex(elegy));
             NewtVoice.Say(NewtVoice.PearlLines);
             NewtFxMessage.Send(inv.gameObject, 2);
@@ -585,12 +585,12 @@ namespace NewtsBargain
 
         /// <summary>
         /// Relies on NextDeal or RefineAvailable having confirmed the pearl count, and pays in
-        /// RefineCostValue normal Pearls for one Irradiant Pearl.
+        /// RefineCost normal Pearls for one Irradiant Pearl.
         /// </summary>
         internal static void RefineTrade(GameObject newt, Inventory inv)
         {
             Count(inv, Deal.Refine);
-            inv.RemoveItemPermanent(RoR2Content.Items.Pearl, Plugin.RefineCostValue);
+            inv.RemoveItemPermanent(RoR2Content.Items.Pearl, Plugin.RefineCost);
             Give(newt, PickupCatalog.FindPickupIndex(RoR2Content.Items.ShinyPearl.itemIndex));
             NewtVoice.Say(NewtVoice.RefineLines);
         }
@@ -618,7 +618,7 @@ namespace NewtsBargain
                 var inv = Inv(__0);
                 // Newt stays interactable for the intro, its own trade, any pearl deal or small
                 // talk, and is disabled otherwise.
-                __result = Talk.NeedsIntro(inv) || ErRock(__instance, inv) || HasPearl(inv) || Talk.CanChat(inv)
+                __result = Talk.NeedsIntro(inv) || ErRock(__instance, inv) || HasDeal(inv) || Talk.CanChat(inv)
                     ? Interactability.Available : Interactability.Disabled;
                 return false;
             }
@@ -637,7 +637,7 @@ namespace NewtsBargain
                 if (Talk.NeedsIntro(inv)) { __result = "Talk to Newt"; return false; }
                 // The first interaction of a visit is a chat, even when a deal is ready.
                 if (Talk.FirstOfVisit(inv)) { __result = "Talk to Newt"; return false; }
-                if (ErRock(__instance, inv) || HasPearl(inv)) { __result = "Barter"; return false; }
+                if (ErRock(__instance, inv) || HasDeal(inv)) { __result = "Barter"; return false; }
                 if (Talk.CanChat(inv)) { __result = "Talk to Newt"; return false; }
             }
             catch (Exception e) { Plugin.Log.LogError(e); }
@@ -663,7 +663,7 @@ namespace NewtsBargain
                 // Order matters: intro first, then the first chat of the visit, then the trade
                 // menu, then small talk.
                 if (Talk.FirstOfVisit(inv)) Talk.Chat(inv);
-                else if (ErRock(__instance, inv) || HasPearl(inv))
+                else if (ErRock(__instance, inv) || HasDeal(inv))
                     TradeMenu.Open(trader.gameObject, inv, trader, __0);
                 else if (Talk.CanChat(inv))
                     Talk.Chat(inv);

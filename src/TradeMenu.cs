@@ -5,7 +5,7 @@
  * player's inventory on the server, spawns the picker and routes the chosen pickup back through a
  * Choice to Do, which re-checks and runs the trade. Panel patches call BeforeSetup, PaintPanel and
  * Button so each button shows a recipe tooltip built by Recipe. If setup fails, pickerPrefab stays
- * null and Open falls back to a direct pearl trade.
+ * null and Open runs the next deal directly through Trade.RunNextDeal.
  */
 using System;
 using System.Collections;
@@ -316,14 +316,14 @@ namespace NewtsBargain
                 // The elegy line lists both the pearl price and the irradiant price, each with the
                 // optional lunar item; the per-visit count is never shown below 1, so a setting of
                 // 0 reads once.
-                return Pearls(Plugin.Cost) + lunar + arrow + gets
-                    + "\n<size=85%>or</size> " + Irradiants(Plugin.IrradiantCostValue) + lunar + arrow + gets
+                return Pearls(Plugin.PearlCost) + lunar + arrow + gets
+                    + "\n<size=85%>or</size> " + Irradiants(Plugin.IrradiantCost) + lunar + arrow + gets
                     + Often(Math.Max(1, Plugin.TradesPerVisit.Value));
             }
             // Every check below is about items, so equipment other than the elegy ends here.
             if (p.itemIndex == ItemIndex.None) return null;
             if (p.itemIndex == RoR2Content.Items.ShinyPearl.itemIndex)
-                return Pearls(Plugin.RefineCostValue) + arrow + Irradiants(1) + Often(1);
+                return Pearls(Plugin.RefineCost) + arrow + Irradiants(1) + Often(1);
             if (p.itemIndex == ItemCatalog.FindItemIndex("LunarFlower"))
             {
                 ItemIndex stone = ItemCatalog.FindItemIndex("TradableRock");
@@ -443,7 +443,7 @@ namespace NewtsBargain
         internal static void Open(GameObject newt, Inventory inv, Component trader, Interactor who)
         {
             if (!NetworkServer.active || !inv || !newt) return;
-            if (!pickerPrefab) { Trade.PearlTrade(newt, inv); return; }
+            if (!pickerPrefab) { Trade.RunNextDeal(newt, inv); return; }
 
             var choices = new Dictionary<PickupIndex, Choice>();
             var options = new List<PickupPickerController.Option>();
