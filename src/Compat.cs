@@ -192,7 +192,6 @@ namespace NewtsBargain {
         }
     }
 
-    // INTERACTIONS
     // Keeps the tooltip provider enabled and its content current.
     public class BarterTooltipKeeper : MonoBehaviour {
         internal TooltipProvider tip;
