@@ -87,7 +87,8 @@ namespace NewtsBargain {
                                              + new Vector2(Mathf.Sin(t * 41f + 1f), Mathf.Cos(t * 37f + 2f)) * (size * 0.03f);
                 }
 
-                // The forced update above left the vertices at rest, so the nudges start from there.
+                // The forced update above left the vertices at rest, so the nudges start from
+                // there.
                 bool moved = false;
                 for (int i = 0; i < info.characterCount; i++) {
                     TMPro.TMP_CharacterInfo c = info.characterInfo[i];

@@ -722,8 +722,8 @@ namespace NewtsBargain
                 // controllers or masters are skipped.
                 if (pc && pc.master)
                 {
-                    // The inventory may be missing. Each use below rechecks inv instead of returning
-                    // early, so the body-name checks still run without one.
+                    // The inventory may be missing. Each use below rechecks inv instead of
+                    // returning early, so the body-name checks still run without one.
                     Inventory inv = pc.master.inventory;
                     // Any nonzero permanent count of the void lens is enough. It counts whatever
                     // body the holder plays.
